@@ -1,0 +1,12 @@
+namespace ZalveTo.Recruitment.Core.Domain
+{
+    public class CartItem
+    {
+        public int Quantity { get; set; }
+        public Product Product { get; set; }
+
+        public CartItem()
+        {
+        }
+    }
+}

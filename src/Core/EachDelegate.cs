@@ -1,0 +1,7 @@
+/*
+ * Delegate that maps one untyped element to an untyped result.
+ */
+namespace ZalveTo.Recruitment.Core
+{
+    public delegate object EachDelegate(object elem);
+}

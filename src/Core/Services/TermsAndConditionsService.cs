@@ -1,0 +1,75 @@
+using System;
+using System.Threading.Tasks;
+using ZalveTo.Recruitment.Core.Domain;
+using ZalveTo.Recruitment.Core.Rest;
+using QUABETO.Recruitment.Core.Common.Exceptions;
+using QUABETO.Recruitment.Core.Helpers;
+
+namespace ZalveTo.Recruitment.Core.Services
+{
+    public class TermsAndConditionsService : ITermsAndConditionsService
+    {
+        public TermsAndConditions AchTermsAndConditions { get; set; }
+        public TermsAndConditionsService()
+        {
+        }
+
+        public async Task<TermsAndConditions> GetTermsAndConditions()
+        {
+            try
+            {
+                var apiCall = new GetTermsAndConditionsAPICall();
+                var response = await apiCall.Execute((int)ApplicationService.CurrentApplication.GetMemberType(), 
+                                                    ApplicationService.CurrentApplication.IsFinanced,
+                                                    ApplicationService.CurrentApplication.ApplicationTypeId);
+
+                if (response != null)
+                {
+                    return response.Content;
+                }
+            }
+            catch (Exception e) { Logger.Error(e, "GetTermsAndConditions", null); }
+            return null;
+        }
+        public async Task<TermsAndConditions> GetAchTermsAndConditionsAsync()
+        {
+            TermsAndConditions _termsResult = null;
+            try
+            {
+                if (AchTermsAndConditions == null)
+                {
+                    var apiCall = new GetTermsAndConditionsAPICall();
+                    var response = await apiCall.GetAchTermsAsync();
+
+                    if (response != null)
+                    {
+                        AchTermsAndConditions = response.Content;
+                        _termsResult = AchTermsAndConditions;
+                    }
+
+                }
+                else
+                {
+                    _termsResult = AchTermsAndConditions;
+                }
+            }
+            catch (Exception e) { Logger.Error(e, "GetTermsAndConditions", null); }
+            return _termsResult;
+        }
+
+        public async Task<TermsAndConditions> GetFinancingTermsAndConditions(Application application)
+        {
+            var apiCall = new GetTermsAndConditionsAPICall();
+            var _termsResult = await apiCall.GetFinancingTermsAsync(application);
+
+            if (_termsResult != null)
+            {
+                if (string.IsNullOrEmpty(_termsResult.Item2))
+                    return _termsResult.Item1;
+                else
+                    throw new ServiceCallException(_termsResult.Item2);
+            }
+            return null;
+        }
+    }
+}

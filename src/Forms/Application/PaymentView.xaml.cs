@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+using ZalveTo.Recruitment.Core.Services;
+using ZalveTo.Recruitment.Platform.Forms.Controls;
+using ZalveTo.Recruitment.ServiceModels.Application;
+using ZalveTo.Recruitment.ServiceModels.Common;
+using ZalveTo.Recruitment.ViewModels;
+using ZalveTo.Recruitment.ViewModels.Application;
+using Xamarin.Forms;
+
+namespace ZalveTo.Recruitment.Forms.Application
+{
+    public class PaymentView : PaymentBaseView
+    {
+        public PaymentView()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Builds the contact-entry page from its XAML markup, adding no logic of its own.
+ */
+using ZalveTo.Recruitment.Forms.ViewModels.Crm;
+using Xamarin.Forms;
+
+namespace ZalveTo.Recruitment.Forms
+{
+	public partial class NewImdContactPage : TNContentPage
+	{
+		public NewImdContactPage()
+		{
+			InitializeComponent ();
+		}
+	}
+}

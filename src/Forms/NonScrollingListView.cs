@@ -1,0 +1,14 @@
+/*
+ * A ListView subclass that adds no behaviour of its own.
+ */
+using Xamarin.Forms;
+
+namespace ZalveTo.Recruitment.Forms
+{
+    public class NonScrollingListView : ListView
+    {
+        public NonScrollingListView()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ZalveTo.Recruitment.Forms
+{
+    public class SeperatorlessListView : ListView
+    {
+        public SeperatorlessListView()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalveTo.Recruitment.Forms.ShoppingCart
+{
+    public class TNAllAccessPaymentView : PaymentBaseView
+    {
+        public TNAllAccessPaymentView()
+        {
+            ShowSummaryListView = false;
+            ShowUseSamePaymentControl = true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/*
+ * Delegate that decides whether a wizard may open the step at a given index.
+ */
+namespace ZalveTo.Recruitment.Forms
+{
+    public delegate bool ShouldOpenStepDelegate(WizardView wizard, int step);
+}
