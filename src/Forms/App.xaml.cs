@@ -10,6 +10,7 @@
 using System;
 using System.Threading.Tasks;
 using ZalveTo.Recruitment.Core;
+using ZalveTo.Recruitment.Core.Domain;
 using ZalveTo.Recruitment.ViewModels;
 using QUABETO.Recruitment.Core.Services;
 using Xamarin.Forms;

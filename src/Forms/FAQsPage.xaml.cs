@@ -4,6 +4,7 @@
  */
 using System.ComponentModel;
 using Xamarin.Forms;
+using TNViewModel = ZalveTo.Recruitment.ViewModels.BaseViewModel;
 
 namespace ZalveTo.Recruitment.Forms
 {

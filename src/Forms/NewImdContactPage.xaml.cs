@@ -1,7 +1,7 @@
 /*
  * Builds the contact-entry page from its XAML markup, adding no logic of its own.
  */
-using ZalveTo.Recruitment.Forms.ViewModels.Crm;
+using ZalveTo.Recruitment.ViewModels.Crm;
 using Xamarin.Forms;
 
 namespace ZalveTo.Recruitment.Forms

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using ZalveTo.Recruitment.ViewModels;
 using ZalveTo.Recruitment.Core;
-using ZalveTo.Recruitment.AppService;
-using ZalveTo.Recruitment.Model;
 using ZalveTo.Recruitment.Core.Services;
 using UserDialogs = Acr.UserDialogs.UserDialogs;
 using Plugin.Segmented.Control;
@@ -175,7 +173,7 @@ namespace ZalveTo.Recruitment.Forms
 			var validationResult = results.Count > 0 ? results[0] : null;
 			if (validationResult is ErrorResult)
 			{
-				Application.Current.MainPage.DisplayAlert("Error", validationResult.Message, "Ok");
+				Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Error", validationResult.Message, "Ok");
 			}
 		}
 	}

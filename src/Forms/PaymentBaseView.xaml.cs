@@ -5,13 +5,10 @@ using ZalveTo.Recruitment.Core;
 using UserDialogs = Acr.UserDialogs.UserDialogs;
 using Plugin.Segmented.Event;
 using ZalveTo.Recruitment.ViewModels.Application;
-using ZalveTo.Recruitment.AppService;
 using ZalveTo.Recruitment.ViewModels.ShoppingCart;
 using System.ComponentModel;
 using System.Collections.Generic;
 using ZalveTo.Recruitment.Core.Services;
-using ZalveTo.Recruitment.AppService.Services.AppServices;
-using ZalveTo.Recruitment.Services.AppServices;
 
 namespace ZalveTo.Recruitment.Forms
 {
@@ -86,7 +83,7 @@ namespace ZalveTo.Recruitment.Forms
                 TvCreditCard.IsVisible = SegPayment.SelectedSegment == 0;
                 TvACH.IsVisible = SegPayment.SelectedSegment == 1;
             }
-            if (ViewModel is PaymentViewModel)
+            if (ViewModel is ViewModels.Application.PaymentViewModel || ViewModel is ViewModels.ShoppingCart.PaymentViewModel)
             {
                 TvCreditCard.IsVisible = SegPayment.SelectedSegment == 0;
 				TvACH.IsVisible = (SegPayment.SelectedSegment == 1) && ApplicationService.CurrentApplication.IsAchTermsAccepted;

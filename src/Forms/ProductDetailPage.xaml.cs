@@ -15,7 +15,6 @@ using ZalveTo.Recruitment.ViewModels;
 
 namespace ZalveTo.Recruitment.Forms
 {
-    [XamlFilePath("Pages/Products/ProductDetailPage.xaml")]
     public partial class ProductDetailPage : TNContentPage
     {
         public static readonly BindableProperty FieldProperty = BindableProperty.Create("Field", typeof(Field), typeof(TNEntryCell), null, BindingMode.TwoWay);

@@ -14,7 +14,6 @@ using ZalveTo.Recruitment.ViewModels;
 
 namespace ZalveTo.Recruitment.Forms
 {
-    [XamlFilePath("Pages/Products/ProductsMenuPage.xaml")]
     public partial class ProductsMenuPage : TNContentPage
     {
         CartIconView _cartIcon;

@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 
 namespace ZalveTo.Recruitment.Forms
 {
-    [XamlFilePath("Pages/SettingsPage.xaml")]
     public partial class SettingsPage : TNContentPage
     {
         public new SettingsViewModel ViewModel => (SettingsViewModel)base.ViewModel;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZalveTo.Recruitment.Forms
 {
-    [XamlFilePath("Pages/ShoppingCart/ShoppingCartPage.xaml")]
     public partial class ShoppingCartPage : TNContentPage
     {
         public new ShoppingCartViewModel ViewModel => (ShoppingCartViewModel)base.ViewModel;

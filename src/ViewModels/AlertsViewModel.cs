@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Domain;
 using ZalveTo.Recruitment.Core.Services;
-using ZalveTo.Recruitment.Models.Views;
 using ZalveTo.Recruitment.ViewModels.Crm;
 using Xamarin.Forms;
 using System.Collections.Generic;
@@ -60,7 +59,7 @@ namespace ZalveTo.Recruitment.ViewModels
             Alerts = new ObservableCollection<Alert>(AlertsManager.Shared.GetAlerts());  
         }
 
-        protected void MarkVisibleAlertsAsRead(string[] alertIds)
+        public void MarkVisibleAlertsAsRead(string[] alertIds)
         {
             foreach (var alertId in alertIds)
             {

@@ -76,6 +76,7 @@ namespace ZalveTo.Recruitment.ViewModels
 
             // Set the validation results
             SetResults(viewModelResults);
+            Validated?.Invoke(this, results);
         }
 
 

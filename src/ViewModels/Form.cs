@@ -14,9 +14,9 @@ namespace ZalveTo.Recruitment.ViewModels
             set
             {
                 _fields = value;
-                foreach (var field in _fields)
+                foreach (var @field in _fields)
                 {
-                    field.Parent = this;
+                    @field.Parent = this;
                 }
             }
         }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using ZalveTo.Recruitment.Core.Config;
 using ZalveTo.Recruitment.Core.Domain;
 using ZalveTo.Recruitment.Core.Services;
 using Xamarin.Forms;

@@ -89,6 +89,7 @@ namespace ZalveTo.Recruitment.ViewModels
             _orientationHandler.ForceLandscape();
 
             this.Title = VideoItem.VideoTitle;
+            VideoUrl = VideoItem.VideoUrl;
             LibVLCSharp.Shared.Core.Initialize();
             AutoPlay = true;
             LibVLC = new LibVLC();

@@ -1,4 +1,4 @@
-namespace ZalveTo.Recruitment.Core.Domain
+namespace ZalveTo.Recruitment.Core
 {
     public class Address
     {

@@ -29,7 +29,7 @@ namespace ZalveTo.Recruitment.Core.Domain
         {
             get
             {
-                return Type == AlertType.Reminder ? true : false;
+                return Type == AlertType.Campaign ? true : false;
             }
         }
         public Xamarin.Forms.FontAttributes AlertFontAttribute

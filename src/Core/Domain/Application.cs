@@ -80,7 +80,7 @@ namespace ZalveTo.Recruitment.Core.Domain
         {
             var app = ApplicationService.CurrentApplication;
             double amount = 0;
-            if (app.PaymentMode == PaymentMode.Full)
+            if (app.PaymentMode == PaymentMode.PayInFull)
             {
                 if (app.MembershipType == MembershipType.Premium)
                 {
@@ -164,7 +164,7 @@ namespace ZalveTo.Recruitment.Core.Domain
                     ["paymentTypeID"] = GetPaymentType(),
                     ["applicationTypeID"] = ApplicationTypeId,
                     ["salesType"] = IMD ? ((MembershipType == MembershipType.None) ? 2 : 1) : 3,
-                    ["applicationIsFinanced"] = PaymentMode != PaymentMode.Full,
+                    ["applicationIsFinanced"] = PaymentMode != PaymentMode.PayInFull,
                     ["loggedInIMDNumber"] = 0,
                     ["occupation"] = Occupation,
                     ["applicationStatus"] = 0,

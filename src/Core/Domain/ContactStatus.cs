@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace ZalveTo.Recruitment.Core.Domain
+namespace ZalveTo.Recruitment.Core
 {
     public class ContactStatus
     {

@@ -2,7 +2,7 @@ using System;
 using ZalveTo.Recruitment.Core.Services;
 using System.Text.RegularExpressions;
 
-namespace ZalveTo.Recruitment.Core.Domain
+namespace ZalveTo.Recruitment.Core
 {
     public class PaymentMethod
     {

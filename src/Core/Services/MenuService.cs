@@ -16,7 +16,7 @@ namespace ZalveTo.Recruitment.Core.Services
     public class MenuService: IMenuService
     {
         private readonly IList<string> VideloQualityList = new List<string> { "720", "540", "360", "224" };
-        private const string WistiaTnBasicUrl = "https://videos.wistia.example";
+        private static readonly string WistiaTnBasicUrl = Consts.VideoHostAddress;
         private const string MenuListCacheKey = "MenuListKey";
         private readonly HttpClient _httpClient;
         public List<MenuElement> MenuList { get; set; }

@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
 using ZalveTo.Recruitment.Core.Services;
-using ZalveTo.Recruitment.Platform.Forms.Controls;
-using ZalveTo.Recruitment.ServiceModels.Application;
-using ZalveTo.Recruitment.ServiceModels.Common;
 using ZalveTo.Recruitment.ViewModels;
 using ZalveTo.Recruitment.ViewModels.Application;
 using Xamarin.Forms;

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using ZalveTo.Recruitment.Core.Services;
-using ZalveTo.Recruitment.ServiceModels.Application;
-using ZalveTo.Recruitment.ServiceModels.Common;
 using ZalveTo.Recruitment.ViewModels;
 using ZalveTo.Recruitment.ViewModels.Application;
 using Xamarin.Forms;

@@ -22,7 +22,7 @@ namespace ZalveTo.Recruitment.Forms.Application
             InitializeComponent();
 
             //If financing option is disabled
-            CellPaymentMethod.IsVisible = GlobalService.SiteConfigs.IsFinancingEnabled;
+            CellPaymentMethod.ContentVisible = GlobalService.SiteConfigs.IsFinancingEnabled;
         }
 
 
@@ -54,7 +54,7 @@ namespace ZalveTo.Recruitment.Forms.Application
 
             //If financing option is disabled or if IMD selected membership as the only membership type
             //Payment Method is not visible
-            this.CellPaymentMethod.IsVisible = GlobalService.SiteConfigs.IsFinancingEnabled && (control.SelectedSegment != 2);
+            this.CellPaymentMethod.ContentVisible = GlobalService.SiteConfigs.IsFinancingEnabled && (control.SelectedSegment != 2);
 
             //Resets TC checkboxes when one of planview views get changed
             ApplicationPage appPage = this.Parent.Parent.Parent as ApplicationPage;
@@ -75,7 +75,7 @@ namespace ZalveTo.Recruitment.Forms.Application
 
             SegmentedControl control = sender as SegmentedControl;
 
-            this.CellTNAllAccess.IsVisible = (control.SelectedSegment == 1);
+            this.CellTNAllAccess.ContentVisible = (control.SelectedSegment == 1);
 
             appPage.SetTNAllAccessVisible(control.SelectedSegment == 1 && (int)ViewModel.TNAllAccess.Value == 1);
         }

@@ -46,7 +46,7 @@ namespace ZalveTo.Recruitment.Forms.ShoppingCart
 
             if (index > -1)
             {
-                if (index < ShippingSection.Count)
+                if (index < ShippingSection.Count - 1)
                 {
                     index++;
 

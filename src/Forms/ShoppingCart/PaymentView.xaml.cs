@@ -1,5 +1,4 @@
 using Ninject;
-using ZalveTo.Recruitment.Core.Options;
 using ZalveTo.Recruitment.Core.Services;
 using ZalveTo.Recruitment.ViewModels;
 using ZalveTo.Recruitment.ViewModels.ShoppingCart;

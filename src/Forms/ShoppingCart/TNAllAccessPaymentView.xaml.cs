@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace ZalveTo.Recruitment.Forms.ShoppingCart
+namespace ZalveTo.Recruitment.Forms.Application
 {
     public class TNAllAccessPaymentView : PaymentBaseView
     {

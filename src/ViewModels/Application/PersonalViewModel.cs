@@ -7,7 +7,6 @@ using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Domain;
 using ZalveTo.Recruitment.Core.Services;
 using ZalveTo.Recruitment.Forms;
-using ZalveTo.Recruitment.Views;
 
 namespace ZalveTo.Recruitment.ViewModels.Application
 {

@@ -4,7 +4,6 @@ using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Domain;
 using ZalveTo.Recruitment.Core.Services;
 using ZalveTo.Recruitment.Forms;
-using ZalveTo.Recruitment.Views;
 
 namespace ZalveTo.Recruitment.ViewModels.Application
 {
@@ -79,7 +78,7 @@ namespace ZalveTo.Recruitment.ViewModels.Application
             app.HostSSN = HostSSN.Value;
             app.PlacementName = PlacementName.Value;
             app.PlacementSSN = PlacementSSN.Value;
-            app.PlacementLeft = ((int)PlacementLeft.Value == 1);
+            app.PlacementLeft = (PlacementLeft.Value as int? == 1);
         }
         #endregion
 

@@ -6,13 +6,10 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using ZalveTo.Recruitment.Core.Domain;
-using ZalveTo.Recruitment.Core.Domain.Wapps;
 using ZalveTo.Recruitment.Core.Services;
 using Xamarin.Forms;
 using QUABETO.Recruitment.Core.Helpers.UI;
 using ZalveTo.Recruitment.ViewModels.Application;
-using ZalveTo.Recruitment.Services;
-using ZalveTo.Recruitment.Core.Domain.Messaging;
 
 namespace ZalveTo.Recruitment.ViewModels.Crm
 {

@@ -185,7 +185,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
             try
             {
                 IsBusy = true;
-                Campaigns.Clear();
+                Campaigns = new List<Campaign>();
                 var getCampaigns = await _campaignService.GetCampaignsForContact(CrmContact.ContactId);
                 if (getCampaigns != null && getCampaigns.Count > 0)
                 {
@@ -198,7 +198,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                     CampaignsAvailable = true;
                 }
 
-                ContactNotes.Clear();
+                ContactNotes = new List<ContactNote>();
                 var getNotes = await _contactNoteService.GetNotesForContact(CrmContact.ContactId);
                 if (getNotes != null && getNotes.Count > 0)
                 {

@@ -278,6 +278,7 @@ public class EditContactViewModel : BaseViewModel
                 contact.ContactStatusID = status.Id;
             }
             contact.ZipCode = ZipCode.Value;
+            contact.ContactType = ContactType;
             await SaveOnApi(contact);
         }
 

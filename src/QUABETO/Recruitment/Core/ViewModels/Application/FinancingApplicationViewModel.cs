@@ -478,7 +478,7 @@ namespace QUABETO.Recruitment.Core.ViewModels.Application
 
         public void Save()
         {
-            SyvovikApplication ca = new SyvovikApplication();
+            CaricoApplication ca = new CaricoApplication();
 
             ca.LivingYears = NumberOfYears.Value.ToInt();
             ca.LivingMonths = NumberOfMonths.Value.ToInt();
@@ -499,7 +499,7 @@ namespace QUABETO.Recruitment.Core.ViewModels.Application
             ca.BestTimeReached = VMUtils.GetContactReachingId(BestTimeReached.Value);
             ca.ContactAtHome = BestPlaceReached.Value == "Home";
 
-            ApplicationService.CurrentApplication.SyvovikApplication = ca;
+            ApplicationService.CurrentApplication.CaricoApplication = ca;
         }
 
         public bool ValidateAndShowErrors()

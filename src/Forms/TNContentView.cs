@@ -1,0 +1,36 @@
+/*
+ * Base of the views that make up a wizard's steps. It holds the step's view model and hands the
+ * view model's validation results to ViewModel_Validated.
+ */
+using System;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using ZalveTo.Recruitment.ViewModels;
+
+namespace ZalveTo.Recruitment.Forms
+{
+    public class TNContentView : ContentView
+    {
+        BaseViewModel _boundViewModel;
+
+        public BaseViewModel ViewModel => BindingContext as BaseViewModel;
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+
+            if (_boundViewModel != null)
+                _boundViewModel.Validated -= ViewModel_Validated;
+            _boundViewModel = ViewModel;
+            if (_boundViewModel != null)
+            {
+                _boundViewModel.Validated += ViewModel_Validated;
+                _boundViewModel.Dialogs = Acr.UserDialogs.UserDialogs.Instance;
+            }
+        }
+
+        protected virtual void ViewModel_Validated(object sender, IList<ValidationResult> results)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * The payment part of the typed application model (ApplicationModel).
+ */
+namespace QUABETO.Recruitment.Core.Domain
+{
+    public class Payment
+    {
+    }
+}

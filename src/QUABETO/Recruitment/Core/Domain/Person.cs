@@ -1,0 +1,9 @@
+/*
+ * The person part of the typed application model (ApplicationModel).
+ */
+namespace QUABETO.Recruitment.Core.Domain
+{
+    public class Person
+    {
+    }
+}

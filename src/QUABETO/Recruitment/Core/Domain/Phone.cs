@@ -1,0 +1,9 @@
+/*
+ * The phone part of the typed application model (ApplicationModel).
+ */
+namespace QUABETO.Recruitment.Core.Domain
+{
+    public class Phone
+    {
+    }
+}

@@ -1,0 +1,190 @@
+/*
+ * Video campaigns through their view models against stubs/Server: create, view and reorder,
+ * send, edit, delete, favourites and opening one from an alert; then the grouping rules.
+ */
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Xunit;
+using ZalveTo;
+using ZalveTo.Recruitment.Core;
+using ZalveTo.Recruitment.Core.Domain;
+using ZalveTo.Recruitment.Core.Services;
+using ZalveTo.Recruitment.ViewModels;
+using ZalveTo.Recruitment.ViewModels.Application;
+using ZalveTo.Recruitment.ViewModels.Crm;
+using QUABETO.Recruitment.Core.Helpers.UI;
+
+namespace QUABETO.Recruitment.Tests
+{
+    [Collection("App")]
+    public class CampaignsTests
+    {
+        readonly CrmHost _host;
+        readonly Contact _contact;
+        readonly Dictionary<string, object> _args;
+
+        public CampaignsTests(AppFixture app)
+        {
+            _host = new CrmHost(app);
+            _contact = _host.NewContact(ContactType.Prospect, "Campy");
+            _args = new Dictionary<string, object> { { "Contact", _contact }, { "ContactType", ContactType.Prospect } };
+        }
+
+        Dictionary<string, object> With(Campaign campaign) => new Dictionary<string, object>(_args) { { "Campaign", campaign } };
+
+        EditCampaignViewModel OpenEdit(Dictionary<string, object> args) =>
+            _host.Open<EditCampaignViewModel>(args, vm => vm.UplineViewModel = new UplineViewModel());
+
+        Campaign NewCampaign(params int[] videoIds)
+        {
+            var campaign = new Campaign { ContactId = _contact.ContactId, CampaignName = "Stored", CampaignVideos = videoIds.Select(id => new CampaignVideo { VideoId = id }).ToList() };
+            return _host.Call(() => IOC.Get<ICampaignService>().AddCampaign(campaign)).Item1;
+        }
+
+        List<Campaign> ServerCampaigns() => _host.Call(() => IOC.Get<ICampaignService>().GetCampaignsForContact(_contact.ContactId));
+
+        [Fact]
+        public void Create_from_a_contacts_details_stores_the_ticked_videos()
+        {
+            var details = _host.Open<ContactDetailsViewModel>(_args);
+            _host.Run(() => details.AddCampaignCommand.Execute(null));
+            var edit = OpenEdit(_host.Args);
+            Assert.Equal("New Campaign", edit.Title);
+
+            _host.Run(() => edit.AddCommand.Execute(null));
+            Assert.Equal("Campaign Name is required", _host.Results.Single());
+            edit.Name.Value = "Spring videos";
+            _host.Run(() => edit.AddCommand.Execute(null));
+            Assert.Equal("At least one video must be selected", _host.Dialog);
+            _host.Answer("Ok");
+
+            var top = edit.TopVideosGroup.SelectMany(g => g).First();
+            var favorite = edit.FavoritesVideosGroup.SelectMany(g => g).First(v => v != top);
+            top.IsSelected = favorite.IsSelected = true;
+            _host.Run(() => edit.AddCommand.Execute(null));
+
+            Assert.Equal(typeof(CampaignDetailsViewModel), _host.To);
+            var shown = _host.Open<CampaignDetailsViewModel>(_host.Args.Where(a => a.Key != "RemoveSource").ToDictionary(a => a.Key, a => a.Value));
+            Assert.Equal("Spring videos", shown.Name.Value);
+            Assert.Equal(new[] { top.Title, favorite.Title }.OrderBy(t => t), shown.Videos.Select(v => v.Title).OrderBy(t => t));
+            var stored = ServerCampaigns().Single();
+            Assert.Contains("/c/" + stored.CampaignId, shown.Campaign.CampaignURL);
+        }
+
+        [Fact]
+        public void A_new_order_saved_is_the_order_on_the_next_visit()
+        {
+            var campaign = NewCampaign(1, 2, 4);
+            var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
+            Assert.Equal(new[] { 1, 2, 4 }, details.Videos.Select(v => v.VideoId));
+
+            details.EditListVideoCommand.Execute(null);
+            details.Videos.ChangeOrdinal(2, 0);
+            _host.Run(() => details.UpdateCommand.Execute(null));
+            Assert.Contains("Campaign data saved.", _host.Shown);
+
+            var again = _host.Open<CampaignDetailsViewModel>(With(ServerCampaigns().Single()));
+            Assert.Equal(new[] { 4, 1, 2 }, again.Videos.Select(v => v.VideoId));
+        }
+
+        [Fact]
+        public void Send_by_sms_and_email_shows_the_first_name_and_the_url()
+        {
+            var campaign = NewCampaign(1);
+            var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
+            _host.Run(() => details.SendTxtMsgCommand.Execute(null));
+            _host.Run(() => details.SendEmailCommand.Execute(null));
+
+            var shown = _host.Shown;
+            Assert.Contains(shown, s => s.StartsWith("[SMS to 2055550177] Hi Campy,") && s.Contains(campaign.CampaignURL));
+            Assert.Contains(shown, s => s.StartsWith("[E-mail to campy@example.com] New videos for you") && s.Contains("Hi Campy,") && s.Contains(campaign.CampaignURL));
+        }
+
+        [Fact]
+        public void An_edit_of_the_name_and_videos_is_stored()
+        {
+            var campaign = NewCampaign(1);
+            var edit = OpenEdit(With(campaign));
+            Assert.Equal("Edit", edit.Title);
+            Assert.True(edit.TopVideosGroup.SelectMany(g => g).Single(v => v.VideoId == 1).IsSelected);
+
+            edit.Name.Value = "Renamed";
+            edit.TopVideosGroup.SelectMany(g => g).First(v => v.VideoId == 2).IsSelected = true;
+            _host.Run(() => edit.SaveCommand.Execute(null));
+
+            Assert.Equal(typeof(CampaignDetailsViewModel), _host.To);
+            var stored = ServerCampaigns().Single();
+            Assert.Equal("Renamed", stored.CampaignName);
+            Assert.Equal(new[] { 1, 2 }, stored.CampaignVideos.Select(v => v.VideoId).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void Delete_confirmed_removes_the_campaign_from_the_contacts_details()
+        {
+            var campaign = NewCampaign(1);
+            var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
+            _host.Run(() => details.DeleteCommand.Execute(null));
+            _host.Answer("Yes");
+            Assert.True(_host.Back);
+
+            var contact = _host.Open<ContactDetailsViewModel>(_args);
+            Assert.Empty(contact.Campaigns);
+        }
+
+        [Fact]
+        public void Favourites_saved_are_the_favorites_of_the_next_campaign()
+        {
+            var favorites = _host.Open<FavoritesVideoViewModel>(new Dictionary<string, object> { { "ContactType", ContactType.Prospect } });
+            _host.WaitFor(() => favorites.FavoritesVideosGroup.Count > 0 && !favorites.IsBusy);
+            var videos = favorites.FavoritesVideosGroup.SelectMany(g => g).ToList();
+            videos.ForEach(v => v.IsSelected = false);
+            _host.Run(() => favorites.SaveCommand.Execute(null));
+            Assert.Equal("At least one video must be selected.", _host.Dialog);
+            _host.Answer("Ok");
+
+            videos.Where(v => v.VideoId == 2 || v.VideoId == 4).ToList().ForEach(v => v.IsSelected = true);
+            _host.Run(() => favorites.SaveCommand.Execute(null));
+            Assert.True(_host.Back);
+
+            var edit = OpenEdit(With(new Campaign { ContactId = _contact.ContactId, CampaignId = Consts.DefaultId, CampaignName = "" }));
+            Assert.Equal(new[] { 2, 4 }, edit.FavoritesVideosGroup.SelectMany(g => g).Select(v => v.VideoId).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void A_campaign_alert_opens_that_campaigns_details()
+        {
+            var campaign = NewCampaign(1);
+            _host.ServerContacts(ContactType.Prospect);
+            var alerts = _host.Open<AlertsViewModel>(new Dictionary<string, object>());
+            _host.Run(() => alerts.GoToCampaignDetail(new Alert { Type = AlertType.Campaign, ContactId = _contact.ContactId, CampaignId = campaign.CampaignId, ContactType = ContactType.Prospect }));
+
+            Assert.Equal(typeof(CampaignDetailsViewModel), _host.To);
+            Assert.Equal(campaign.CampaignId, ((Campaign)_host.Args["Campaign"]).CampaignId);
+            Assert.Equal(_contact.ContactId, ((Contact)_host.Args["Contact"]).ContactId);
+        }
+
+        [Fact]
+        public void Groups_keep_the_videos_by_group_and_only_expanded_groups_show_them()
+        {
+            var videos = new List<CampaignVideo>
+            {
+                new CampaignVideo { VideoId = 1, GroupId = 7, GroupName = "Start" },
+                new CampaignVideo { VideoId = 2, GroupId = 9, GroupName = "Money" },
+                new CampaignVideo { VideoId = 3, GroupId = 7, GroupName = "Start" },
+            };
+            var master = Utils.GetGroups(videos, true);
+            Assert.Equal(new[] { "Start", "Money" }, master.Select(g => g.Title));
+            Assert.Equal(new[] { 1, 3 }, master[0].Select(v => v.VideoId));
+            Assert.Same(videos[2], master[0][1]);
+            Assert.All(Utils.GetGroups(videos, false), g => Assert.Empty(g));
+
+            master[1].Expanded = true;
+            var shown = Utils.GetExpandedGroups(master);
+            Assert.Equal(new[] { 7, 9 }, shown.Select(g => g.GroupId));
+            Assert.Empty(shown[0]);
+            Assert.Same(videos[1], shown[1].Single());
+            Assert.True(shown[1].Expanded);
+        }
+    }
+}

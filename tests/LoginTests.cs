@@ -1,0 +1,194 @@
+/*
+ * Issue 2's jobs: the login screen, logging in, resuming the saved session, the harmless mistakes,
+ * retrying the essentials and visiting as a guest; then the rules they rest on.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Wapps.Core;
+using Xunit;
+using ZalveTo.Recruitment.Core;
+using ZalveTo.Recruitment.Core.Domain;
+using ZalveTo.Recruitment.Core.Services;
+using ZalveTo.Recruitment.Forms;
+using ZalveTo.Recruitment.ViewModels;
+
+namespace QUABETO.Recruitment.Tests
+{
+    [Collection("App")]
+    public class LoginTests
+    {
+        readonly AppFixture _app;
+
+        public LoginTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        (LoginViewModel vm, List<string> messages, Func<int> loggedIn) NewLogin()
+        {
+            var vm = new LoginViewModel();
+            var messages = new List<string>();
+            var loggedIn = 0;
+            vm.ResultsHandler = results => messages.AddRange(results.Select(r => r.Message));
+            vm.DidLoggedIn += () => loggedIn++;
+            return (vm, messages, () => loggedIn);
+        }
+
+        void LogInWith(LoginViewModel vm, string imd, string password)
+        {
+            _app.Run(() =>
+            {
+                vm.IMDNumber = imd;
+                vm.Password = password;
+                vm.LoginCommand.Execute(null);
+            });
+        }
+
+        [Fact]
+        public void StartShowsTheLoginForm()
+        {
+            _app.Run(() => AuthenticationService.Logout());
+            _app.Run(() => _app.App.MainPage = new Xamarin.Forms.NavigationPage(Wapps.Forms.ViewsManager.CreateView<LoginViewModel>()));
+
+            var screen = _app.Phone("show");
+
+            Assert.Contains("LoginPage", screen);
+            Assert.Contains("IMD Number", screen);
+            Assert.Contains("Password", screen);
+            Assert.Contains("Visit as guest", screen);
+        }
+
+        [Fact]
+        public void LogInFormatsTheNumberAndLoadsTheEssentials()
+        {
+            _app.Run(() => AuthenticationService.Logout());
+            var (vm, messages, loggedIn) = NewLogin();
+
+            LogInWith(vm, "111111 11a", AppFixture.Password);
+
+            Assert.Equal("111-111-11A", vm.IMDNumber);
+            Assert.Empty(messages);
+            Assert.Equal(1, loggedIn());
+            Assert.Equal("111-111-11A", Session.Instance.User.Username);
+            Assert.True(AuthenticationService.TokenIsValid);
+            Assert.NotNull(GlobalService.SiteConfigs);
+            Assert.NotEmpty(GlobalService.States);
+        }
+
+        [Fact]
+        public void ASavedSessionIsResumedWithoutTyping()
+        {
+            _app.LogIn();
+            Assert.Contains(Session.Instance.LoggedUserToken, Settings.SessionJson);
+            var (vm, _, loggedIn) = NewLogin();
+
+            _app.Run(() => vm.OnViewAppearing());
+
+            Assert.False(vm.NeedLogin);
+            Assert.Equal(1, loggedIn());
+            Assert.Equal(AppFixture.Imd, vm.IMDNumber);
+        }
+
+        [Fact]
+        public void HarmlessMistakesShowTheirMessages()
+        {
+            _app.Run(() => AuthenticationService.Logout());
+            var (vm, messages, loggedIn) = NewLogin();
+
+            LogInWith(vm, "", AppFixture.Password);
+            LogInWith(vm, "12345", AppFixture.Password);
+            LogInWith(vm, AppFixture.Imd, "wrong");
+
+            Assert.Equal(new[] { "IMD Number is required", "IMD Number is invalid", "The IMD number or password is incorrect." }, messages);
+            Assert.Equal(0, loggedIn());
+            Assert.False(AuthenticationService.IsLoggedIn);
+        }
+
+        [Fact]
+        public void WithTheServerStoppedLoginSaysConnectionErrorAndRetryLoadsTheEssentialsOnceItIsBack()
+        {
+            _app.Run(() => AuthenticationService.Logout());
+            var (vm, messages, loggedIn) = NewLogin();
+            try
+            {
+                _app.StopServer();
+                LogInWith(vm, AppFixture.Imd, AppFixture.Password);
+                Assert.Equal("Connection Error. Please try again", messages.Single());
+            }
+            finally
+            {
+                _app.RestartServer();
+            }
+
+            // The token is fetched, then the server goes away before the essentials load.
+            _app.Run(() => AuthenticationService.LoginAsync(AppFixture.Imd, AppFixture.Password));
+            var token = Session.Instance.LoggedUserToken;
+            try
+            {
+                _app.StopServer();
+                _app.Run(() => vm.OnViewAppearing());
+                Assert.True(vm.CanRetry);
+                Assert.Equal(0, loggedIn());
+            }
+            finally
+            {
+                _app.RestartServer();
+            }
+            _app.Run(() => AuthenticationService.LoginAsync(AppFixture.Imd, AppFixture.Password));
+            Assert.NotEqual(token, Session.Instance.LoggedUserToken);
+
+            _app.Run(() => vm.RetryCommand.Execute(null));
+
+            Assert.Equal(1, loggedIn());
+        }
+
+        [Fact]
+        public void VisitAsGuestShowsTheGuestWebPage()
+        {
+            _app.Run(() => AuthenticationService.Logout());
+            _app.Run(() => _app.App.MainPage = new Xamarin.Forms.NavigationPage(Wapps.Forms.ViewsManager.CreateView<LoginViewModel>()));
+
+            var screen = _app.Phone("tap \"Visit as guest\"");
+
+            Assert.Contains("VisitAsGuestPage", screen);
+            Assert.Contains(new VisitAsGuestViewModel().Url.ToString(), screen);
+        }
+
+        [Theory]
+        [InlineData("111-111-11A", true)]
+        [InlineData("111-111-11", false)]
+        [InlineData("111111-11A", false)]
+        [InlineData("AB!-111-11A", false)]
+        public void TheImdNumberMustHaveThreeGroupsOfThree(string number, bool valid)
+        {
+            Assert.Equal(valid, User.IMDIsValid(number));
+        }
+
+        [Fact]
+        public void AnUnknownNumberGetsTheServersDescription()
+        {
+            var response = _app.Run(() => new LoginAPICall().Execute("999-999-99Z", "x"));
+
+            Assert.Null(response.Token);
+            Assert.Contains("999-999-99Z", response.Error);
+        }
+
+        [Fact]
+        public void ACallWithoutAValidTokenIsUnauthorized()
+        {
+            _app.LogIn();
+            _app.Run(() => Session.Instance.LoggedUserToken = "not-a-token");
+            try
+            {
+                var error = Assert.ThrowsAny<UnauthorizedAccessException>(() => _app.Run(() => new GetStatesAPICall().Execute()));
+                Assert.NotNull(error);
+            }
+            finally
+            {
+                _app.LogIn();
+            }
+        }
+    }
+}

@@ -1,0 +1,292 @@
+/*
+ * The Products tab: products login, browsing the catalogue, the cart and the checkout through their
+ * view models and services against stubs/Server, then the cart's rules (quantities, totals, the
+ * All Access split).
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using ZalveTo.Recruitment.Core;
+using ZalveTo.Recruitment.Core.Domain;
+using ZalveTo.Recruitment.ViewModels;
+using ZalveTo.Recruitment.ViewModels.ShoppingCart;
+
+namespace QUABETO.Recruitment.Tests
+{
+    [Collection("App")]
+    public class ProductsTests
+    {
+        readonly AppFixture _app;
+
+        public ProductsTests(AppFixture app)
+        {
+            _app = app;
+            app.LogIn();
+        }
+
+        static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                await Task.Delay(50);
+            Assert.True(condition(), "timed out");
+        }
+
+        // The children of an element as the menu's tree asks for them, picked by name.
+        static async Task<T> Child<T>(ProductsMenuViewModel menu, object parent, string name)
+        {
+            var children = (await menu.GetChildrenOfElement(parent)).Cast<object>().ToList();
+            return children.OfType<T>().Single(c => (string)c.GetType().GetProperty("Name").GetValue(c) == name);
+        }
+
+        static async Task<Product> FindProduct(string category, string sub, string name)
+        {
+            var menu = new ProductsMenuViewModel();
+            object parent = await Child<ProductCategory>(menu, null, category);
+            if (sub != null)
+                parent = await Child<ProductCategory>(menu, parent, sub);
+            return await Child<Product>(menu, parent, name);
+        }
+
+        static ProductDetailViewModel Detail(Product product)
+        {
+            Utils.PageArgs = null;
+            var vm = new ProductDetailViewModel { InputArgs = new Dictionary<string, object> { ["Product"] = product } };
+            vm.OnViewAppearing();
+            return vm;
+        }
+
+        static void NewCart() => CartService.SetForOwner("T-" + Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void ProductsLogin()
+        {
+            var vm = new ProductsLoginViewModel();
+            var messages = new List<string>();
+            Type navigated = null;
+            vm.ResultsHandler = r => messages.AddRange(r.Select(x => x.Message));
+            vm.NavigationHandler = (type, args, modal) => navigated = type;
+
+            vm.UserNumber = "";
+            vm.LoginCommand.Execute(null);
+            vm.UserNumber = "12 34";
+            vm.LoginCommand.Execute(null);
+            Assert.Equal(new[] { "SSN or IMD Number is required", "Number is invalid" }, messages);
+            Assert.Null(navigated);
+
+            vm.UserNumber = "123 45 6789";
+            Assert.Equal("123-45-6789", vm.UserNumber);
+            vm.LoginCommand.Execute(null);
+            Assert.Equal(typeof(ProductsMenuViewModel), navigated);
+            Assert.Equal("123-45-6789", Session.Instance.Cart.Owner);
+        }
+
+        [Fact]
+        public void Browse()
+        {
+            _app.Run(async () =>
+            {
+                var menu = new ProductsMenuViewModel();
+                var nutrition = await Child<ProductCategory>(menu, null, "Nutrition");
+                var vitamins = await Child<ProductCategory>(menu, nutrition, "Vitamins");
+                var product = await Child<Product>(menu, vitamins, "Daily Multivitamin");
+
+                Dictionary<string, object> args = null;
+                menu.NavigationHandler = (type, a, modal) => { Assert.Equal(typeof(ProductDetailViewModel), type); args = a; };
+                await menu.GetChildrenOfElement(product);
+                var detail = Detail((Product)args["Product"]);
+                Assert.Equal("Daily Multivitamin", detail.Name);
+                Assert.Equal(29.95, detail.Price);
+                Assert.Contains("23 vitamins and minerals", detail.Description);
+                Assert.Contains($"<a href=\"{ProductDetailViewModel.FakeUrl}\">Product sheet</a>", detail.Description);
+
+                WebPageItem page = null;
+                detail.NavigationHandler = (type, a, modal) => { Assert.Equal(typeof(WebViewViewModel), type); page = (WebPageItem)a["WebItem"]; };
+                detail.OpenPDFCommand.Execute(null);
+                Assert.Equal(_app.Url + "/sheets/101", page.Url);
+            });
+        }
+
+        [Fact]
+        public void Cart()
+        {
+            _app.Run(async () =>
+            {
+                NewCart();
+                var vitamin = Detail(await FindProduct("Nutrition", "Vitamins", "Daily Multivitamin"));
+                var omega = Detail(await FindProduct("Nutrition", "Vitamins", "Omega-3 Softgels"));
+                string message = null;
+                vitamin.ShowMessageDelegate = m => message = m;
+                vitamin.AddToCartButtonCommand.Execute(null);
+                vitamin.AddToCartButtonCommand.Execute(null);
+                Assert.Equal("You have 2 in your cart!", message);
+                omega.AddToCartButtonCommand.Execute(null);
+                vitamin.RemoveFromCartButtonCommand.Execute(null);
+                Assert.Equal(1, vitamin.Quantity);
+                Assert.Equal(29.95m + 24.95m, CartService.GetSubtotal());
+
+                var cart = new CartViewModel();
+                cart.OnViewAppearing();
+                await Until(() => !cart.IsBusy);
+                Assert.Equal(new[] { "Daily Multivitamin", "Omega-3 Softgels" }, cart.CartItems.Select(i => i.Product.Name));
+                Assert.Equal(45m, cart.Ppv);
+                Assert.Equal(5.95 + 0.75 * 0.9, cart.ShippingAndTax, 0.006);   // base + per pound, no tax before an address
+                Assert.Equal(54.90m + (decimal)cart.ShippingAndTax, cart.Subtotal);
+
+                cart.RemoveProduct(cart.CartItems[1]);
+                await Until(() => !cart.IsBusy);
+                Assert.Single(cart.CartItems);
+                Assert.Equal(5.95 + 0.75 * 0.5, cart.ShippingAndTax, 0.006);
+                Assert.Equal(29.95m, CartService.GetSubtotal());
+                Assert.Equal(25m, cart.Ppv);
+            });
+        }
+
+        [Fact]
+        public void Checkout()
+        {
+            var owner = "222-33-4444";
+            var (message, results) = _app.Run(async () =>
+            {
+                CartService.SetForOwner(owner);
+                CartService.SetForOwner("222-33-4445");
+                CartService.SetForOwner(owner);
+                var vitamin = Detail(await FindProduct("Nutrition", "Vitamins", "Daily Multivitamin"));
+                vitamin.AddToCartButtonCommand.Execute(null);
+                vitamin.AddToCartButtonCommand.Execute(null);
+                Detail(await FindProduct("Memberships", null, "All Access (monthly)")).AddToCartButtonCommand.Execute(null);
+
+                var host = new ShoppingCartViewModel();
+                Assert.True(host.ContainsCommonProducts && host.ContainsTNAAProduct);
+                var cart = new CartViewModel();
+                var delivery = new DeliveryViewModel();
+                var payment = new PaymentViewModel();
+                var allAccess = new PaymentTNAllAccessViewModel();
+                host.Children.AddRange(new BaseViewModel[] { cart, delivery, payment, allAccess });
+                host.OnViewAppearing();
+                await Until(() => !cart.IsBusy);
+                Assert.Equal(new[] { "Daily Multivitamin" }, payment.PaymentItems.Select(i => i.Item));
+                Assert.Equal(new[] { "All Access (monthly)" }, allAccess.PaymentItems.Select(i => i.Item));
+
+                Assert.False(delivery.ValidateAndShowErrors());
+                Assert.Equal("First Name is too short", delivery.SHFirstName.ValidationResult.Message);
+                delivery.SHFirstName.Value = "Robin";
+                delivery.SHLastName.Value = "Buyer";
+                delivery.SHAddress.Value = "9 Ocean Dr";
+                delivery.SHCity.Value = "Miami";
+                delivery.SHState.Value = "Florida";
+                delivery.SHZip.Value = "33139";
+                delivery.SHPhone.Value = "3055550100";
+                delivery.SHEmail.Value = "robin@example.com";
+                Assert.False(delivery.ValidateAndShowErrors());   // the billing part is still asked
+                delivery.ShippingUseBillAddress = true;
+                delivery.ConfigureFormFields(false);
+                Assert.True(delivery.ValidateAndShowErrors());
+
+                foreach (var card in new PaymentBaseViewModel[] { payment, allAccess })
+                {
+                    card.CCAccountNumber.Value = "4111111111111111";
+                    card.CCName.Value = "Robin Buyer";
+                    card.CCExpDateMonth.Value = "12";
+                    card.CCExpDateYear.Value = (DateTime.Today.Year + 2).ToString();
+                }
+
+                var errors = new List<string>();
+                string sent = null;
+                host.ResultsHandler = r => errors.AddRange(r.Select(x => x.Message));
+                host.NavigationHandler = (type, args, modal) => { Assert.Equal(typeof(SHCompleteViewModel), type); sent = (string)args["message"]; };
+                host.SaveCommand.Execute(null);
+                await Until(() => sent != null || errors.Count > 0);
+                host.OnViewDisappearing();
+                return (sent, errors);
+            });
+
+            Assert.Empty(results);
+            // 2 x 29.95 + 19.95, shipping 5.95 + 0.75 x 1 lb, Florida's 6% on the goods that ship
+            Assert.Matches($@"^Order #\d+ for {owner} received: 3 items, total \$90\.14$", message);
+            Assert.Empty(CartService.GetItems());
+            var complete = new SHCompleteViewModel { InputArgs = new Dictionary<string, object> { ["message"] = message } };
+            complete.OnViewAppearing();
+            Assert.Equal(message, complete.Message);
+
+            using (var http = new HttpClient())
+            {
+                http.DefaultRequestHeaders.Add("Authorization", "Bearer " + Session.Instance.LoggedUserToken);
+                var order = (JObject)JArray.Parse(http.GetStringAsync(_app.Url + "/api/Orders").Result).Last();
+                Assert.Equal(owner, (string)order["Owner"]);
+                Assert.Equal("10", (string)order["ShippingAddress"]["State"]);
+                Assert.Equal(new[] { "101:2", "301:1" }, order["Items"].Select(i => i["Id"] + ":" + i["Quantity"]));
+            }
+        }
+
+        // Rules of the cart, without the server.
+
+        static readonly Product A = new Product { Id = "a", Sku = "A", AutoShipPrice = 10, Ppv = 4 };
+        static readonly Product B = new Product { Id = "b", Sku = "B", AutoShipPrice = 2.5, Ppv = 1 };
+        static readonly Product AllAccess = new Product { Id = "aa", Sku = CartService.TNAllAccessSku, AutoShipPrice = 19.95 };
+
+        [Fact]
+        public void QuantitiesStayBetweenZeroAndTwenty()
+        {
+            NewCart();
+            var detail = Detail(A);
+            for (int i = 0; i < 21; i++)
+                detail.AddToCartButtonCommand.Execute(null);
+            Assert.Equal(20, CartService.GetQuantityOfProduct(A));
+            CartService.AddProduct(A, -20);
+            Assert.Empty(CartService.GetItems());
+            detail.RemoveFromCartButtonCommand.Execute(null);
+            Assert.Equal(0, CartService.GetQuantityOfProduct(A));
+
+            CartService.AddProduct(B, 3);
+            CartService.RemoveProduct(B);
+            Assert.Equal(0, CartService.GetQuantityOfProduct(B));
+        }
+
+        [Fact]
+        public void TotalsAndOwner()
+        {
+            NewCart();
+            int changes = 0;
+            Action count = () => changes++;
+            CartService.CartChanged += count;
+            CartService.AddProduct(A, 2);
+            CartService.AddProduct(B, 4);
+            CartService.CartChanged -= count;
+            Assert.Equal(2, changes);
+            CartService.Current.ShippingAndTax = 7.5;
+            Assert.Equal(30m, CartService.GetSubtotal());
+            Assert.Equal(12m, CartService.GetPpv());
+            Assert.Equal(37.5m, CartService.GetTotal());
+            Assert.Same(Session.Instance.Cart, CartService.Current);
+
+            var owner = CartService.Current.Owner;
+            CartService.SetForOwner(owner);
+            Assert.Equal(2, CartService.GetItems().Count());
+            CartService.SetForOwner(owner + "x");
+            Assert.Empty(CartService.GetItems());
+        }
+
+        [Fact]
+        public void AllAccessIsPaidApart()
+        {
+            NewCart();
+            CartService.AddProduct(A, 1);
+            Assert.True(CartService.ContainsCommonProducts());
+            Assert.False(CartService.ContainsTNAllAccessProduct());
+            CartService.AddProduct(AllAccess, 1);
+            Assert.True(CartService.ContainsTNAllAccessProduct());
+            Assert.Equal("aa", CartService.TNAllAccess.Id);
+            CartService.Current.ShippingAndTax = 1;
+            Assert.Equal(11m, CartService.GetTotalWithoutTNAllAccess());
+            Assert.Equal(30.95m, CartService.GetTotal());
+
+            CartService.RemoveProduct(A);
+            Assert.False(CartService.ContainsCommonProducts());
+            Assert.True(CartService.ContainsTNAllAccessProduct());
+        }
+    }
+}
