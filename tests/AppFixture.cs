@@ -23,7 +23,7 @@ namespace QUABETO.Recruitment.Tests
 
     public class AppFixture : IDisposable
     {
-        public const string Imd = "111-111-11A";
+        public const string Imd = "111-11-111A";
         public const string Password = "secret1";
 
         public AppFixture()

@@ -28,7 +28,6 @@ namespace QUABETO.Recruitment.Tests
         public ApplicationTests(AppFixture app)
         {
             _app = app;
-            app.LogIn();
         }
 
         // The steps in ApplicationPage's order; hidden steps are marked the way the wizard marks them.
@@ -50,19 +49,19 @@ namespace QUABETO.Recruitment.Tests
                 AllAccess.IsStepVisible = allAccess;
             }
 
+            public void FillPersonal(string first)
+            {
+                var p = Personal;
+                p.FirstName.Value = first; p.LastName.Value = "Sample"; p.SSN.Value = "123456789";
+                p.Address.Value = "1 Main St"; p.City.Value = "Davie"; p.State.Value = "Florida"; p.ZipCode.Value = "33180";
+                p.HomePhone.Value = "5555550100"; p.Email.Value = p.EmailVerify.Value = "alex@example.com";
+                Personal.DateOfBirth.Value = DateTime.Today.AddYears(-30);
+            }
+
             // Fills Personal, Plan and Upline and closes them as the page does (validate, then save).
             public void FillFirstSteps(string first, int payment, int allAccess)
             {
-                Personal.FirstName.Value = first;
-                Personal.LastName.Value = "Sample";
-                Personal.SSN.Value = "123456789";
-                Personal.Address.Value = "1 Main St";
-                Personal.City.Value = "Davie";
-                Personal.State.Value = "Florida";
-                Personal.ZipCode.Value = "33180";
-                Personal.HomePhone.Value = "5555550100";
-                Personal.Email.Value = Personal.EmailVerify.Value = "alex@example.com";
-                Personal.DateOfBirth.Value = DateTime.Today.AddYears(-30);
+                FillPersonal(first);
                 Close(Personal);
                 Plan.MemberShipType.Value = 0;
                 Plan.PaymentMethod.Value = payment;
@@ -120,6 +119,7 @@ namespace QUABETO.Recruitment.Tests
             w.Host.SaveCommand.Execute(null);
             await Until(() => message != null || codes.Count > 0);
             Assert.Empty(codes);
+            Assert.StartsWith("Thank you", message);
             return message;
         }
 
@@ -138,10 +138,11 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void PayInFullByCard()
         {
+            _app.LogIn();
             var message = _app.Run(async () =>
             {
                 var w = new Wizard(false, false);
-                w.FillFirstSteps("", 0, 0);
+                w.FillPersonal("");
                 Assert.False(w.Personal.ValidateAndShowErrors());
                 Assert.Equal("First Name is required", w.Personal.FirstName.ValidationResult.Message);
                 w.FillFirstSteps("Alex", 0, 0);
@@ -164,9 +165,11 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void PayByAch()
         {
+            _app.LogIn();
+            Wizard w = null;
             _app.Run(async () =>
             {
-                var w = new Wizard(false, false);
+                w = new Wizard(false, false);
                 w.FillFirstSteps("Achim", 0, 0);
                 await Until(() => w.Payment.Terms != "");
                 Assert.Contains("ACH Authorization", w.Payment.Terms);
@@ -177,6 +180,12 @@ namespace QUABETO.Recruitment.Tests
                 w.Payment.ACHRoutingNumber.Value = "125108366";
                 w.Payment.ACHAccountNumber.Value = "12345678";
                 w.Payment.UploadCheckButtonCommand.Execute(null);
+            });
+            // The phone asks once for the camera.
+            if (_app.Phone("show").Contains("access your camera"))
+                _app.Phone("answer Allow");
+            _app.Run(async () =>
+            {
                 await Until(() => w.Payment.CheckImage != null);
                 Close(w.Payment);
                 await Send(w);
@@ -190,6 +199,7 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void Financing()
         {
+            _app.LogIn();
             string terms = null;
             var message = _app.Run(async () =>
             {
@@ -200,24 +210,13 @@ namespace QUABETO.Recruitment.Tests
                 w.Terms.SelectItem(w.Terms.FinancingTerms.First(t => t.Months == 24));
                 Close(w.Terms);
 
-                w.Credit.LivingStatus.Value = "Rent";
-                w.Credit.NumberOfYears.Value = "2";
-                w.Credit.NumberOfMonths.Value = "6";
-                w.Credit.DriversLicence.Value = "D1234567";
-                w.Credit.State.Value = "Florida";
-                w.Credit.EmployerName.Value = "Sample Employer";
-                w.Credit.EmployerAddress.Value = "2 Work Ave";
-                w.Credit.EmployerCity.Value = "Miami";
-                w.Credit.EmployerState.Value = "Florida";
-                w.Credit.EmployerZipCode.Value = "33101";
-                w.Credit.NumberOfYearsEmployed.Value = "5";
-                w.Credit.NumberOfMonthsEmployed.Value = "1";
-                w.Credit.BusinessPhone.Value = "5555550199";
-                w.Credit.Occupation.Value = "Sales";
-                w.Credit.Salary.Value = "30000";
-                w.Credit.SalaryPer.Value = "Year";
-                w.Credit.BestTimeReached.Value = "P.M.";
-                w.Credit.BestPlaceReached.Value = "Home";
+                var c = w.Credit;
+                c.LivingStatus.Value = "Rent"; c.NumberOfYears.Value = "2"; c.NumberOfMonths.Value = "6";
+                c.DriversLicence.Value = "D1234567"; c.State.Value = "Florida"; c.EmployerName.Value = "Sample Employer";
+                c.EmployerAddress.Value = "2 Work Ave"; c.EmployerCity.Value = "Miami"; c.EmployerState.Value = "Florida";
+                c.EmployerZipCode.Value = "33101"; c.NumberOfYearsEmployed.Value = "5"; c.NumberOfMonthsEmployed.Value = "1";
+                c.BusinessPhone.Value = "5555550199"; c.Occupation.Value = "Sales"; c.Salary.Value = "30000";
+                c.SalaryPer.Value = "Year"; c.BestTimeReached.Value = "P.M."; c.BestPlaceReached.Value = "Home";
                 Close(w.Credit);
 
                 terms = await Terms(PaymentMode.Financing);
@@ -240,6 +239,7 @@ namespace QUABETO.Recruitment.Tests
         [InlineData(1)]
         public void AllAccessSameOrDifferentPayment(int useSamePayment)
         {
+            _app.LogIn();
             _app.Run(async () =>
             {
                 var w = new Wizard(false, true);
@@ -278,6 +278,7 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void HiddenStepsAreSkipped()
         {
+            _app.LogIn();
             _app.Run(() =>
             {
                 var page = (ApplicationPage)Wapps.Forms.ViewsManager.CreateView<ApplicationViewModel>();
@@ -307,7 +308,7 @@ namespace QUABETO.Recruitment.Tests
             Assert.True(form.WasValidated);
             name.Value = "Alexander";
             code.Value = "12345678x";
-            Assert.Equal(new[] { "Name is too long", "Code is invalid" }, form.Validate().Select(r => r.Message));
+            Assert.Equal(new[] { "Name can only be 5 characters long", "Code is invalid" }, form.Validate().Select(r => r.Message));
             name.Value = "Alex";
             code.Value = "123456789";
             Assert.Empty(form.Validate());

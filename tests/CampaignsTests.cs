@@ -104,7 +104,7 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void An_edit_of_the_name_and_videos_is_stored()
         {
-            var campaign = NewCampaign(1);
+            var campaign = NewCampaign(1, 5);
             var edit = OpenEdit(With(campaign));
             Assert.Equal("Edit", edit.Title);
             Assert.True(edit.TopVideosGroup.SelectMany(g => g).Single(v => v.VideoId == 1).IsSelected);
@@ -116,7 +116,7 @@ namespace QUABETO.Recruitment.Tests
             Assert.Equal(typeof(CampaignDetailsViewModel), _host.To);
             var stored = ServerCampaigns().Single();
             Assert.Equal("Renamed", stored.CampaignName);
-            Assert.Equal(new[] { 1, 2 }, stored.CampaignVideos.Select(v => v.VideoId).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 2, 5 }, stored.CampaignVideos.Select(v => v.VideoId).OrderBy(i => i));
         }
 
         [Fact]

@@ -222,7 +222,7 @@ namespace QUABETO.Recruitment.Tests
             Assert.Equal(typeof(ContactDetailsViewModel), _host.To);
             var found = (Contact)_host.Args["Contact"];
             Assert.Equal("Raul", found.FirstName);
-            Assert.Contains(_host.ServerContacts(ContactType.Imd), c => c.ContactId == found.ContactId && c.ContactIMDNum == "444-444-44D");
+            Assert.Contains(_host.ServerContacts(ContactType.Imd), c => c.ContactId == found.ContactId && c.ContactIMDNum == "444-44-444D");
         }
 
         [Fact]

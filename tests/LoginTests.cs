@@ -66,12 +66,12 @@ namespace QUABETO.Recruitment.Tests
             _app.Run(() => AuthenticationService.Logout());
             var (vm, messages, loggedIn) = NewLogin();
 
-            LogInWith(vm, "111111 11a", AppFixture.Password);
+            LogInWith(vm, "11111111a", AppFixture.Password);
 
-            Assert.Equal("111-111-11A", vm.IMDNumber);
+            Assert.Equal("111-11-111A", vm.IMDNumber);
             Assert.Empty(messages);
             Assert.Equal(1, loggedIn());
-            Assert.Equal("111-111-11A", Session.Instance.User.Username);
+            Assert.Equal("111-11-111A", Session.Instance.User.Username);
             Assert.True(AuthenticationService.TokenIsValid);
             Assert.NotNull(GlobalService.SiteConfigs);
             Assert.NotEmpty(GlobalService.States);
@@ -157,11 +157,11 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Theory]
-        [InlineData("111-111-11A", true)]
-        [InlineData("111-111-11", false)]
+        [InlineData("111-11-111A", true)]
+        [InlineData("111-11-111", false)]
         [InlineData("111111-11A", false)]
-        [InlineData("AB!-111-11A", false)]
-        public void TheImdNumberMustHaveThreeGroupsOfThree(string number, bool valid)
+        [InlineData("AB!-11-111A", false)]
+        public void TheImdNumberIsThreeTwoAndFourLettersOrDigits(string number, bool valid)
         {
             Assert.Equal(valid, User.IMDIsValid(number));
         }
@@ -169,10 +169,10 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void AnUnknownNumberGetsTheServersDescription()
         {
-            var response = _app.Run(() => new LoginAPICall().Execute("999-999-99Z", "x"));
+            var response = _app.Run(() => new LoginAPICall().Execute("999-99-999Z", "x"));
 
             Assert.Null(response.Token);
-            Assert.Contains("999-999-99Z", response.Error);
+            Assert.Contains("999-99-999Z", response.Error);
         }
 
         [Fact]

@@ -9,9 +9,11 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
 using Xunit;
 using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Domain;
+using ZalveTo.Recruitment.Forms;
 using ZalveTo.Recruitment.ViewModels;
 using ZalveTo.Recruitment.ViewModels.ShoppingCart;
 
@@ -107,6 +109,27 @@ namespace QUABETO.Recruitment.Tests
                 detail.NavigationHandler = (type, a, modal) => { Assert.Equal(typeof(WebViewViewModel), type); page = (WebPageItem)a["WebItem"]; };
                 detail.OpenPDFCommand.Execute(null);
                 Assert.Equal(_app.Url + "/sheets/101", page.Url);
+            });
+        }
+
+        // The catalogue's tree on the Products menu page: a tap shows a node's children a level deeper, a second tap hides them.
+        [Fact]
+        public void TreeExpandsAndCollapses()
+        {
+            _app.Run(async () =>
+            {
+                var menu = new ProductsMenuViewModel();
+                var tree = new TreeView { ItemTemplate = new DataTemplate(typeof(ProductMenuCell)) };
+                string Rows() => string.Join(", ", ((IEnumerable<TreeNode>)tree.ItemsSource).Select(n => n.Level + " " + n.Item.GetType().GetProperty("Name").GetValue(n.Item)));
+                await tree.Load(menu.GetChildrenOfElement);
+                Assert.Equal("0 Nutrition, 0 Personal Care, 0 Memberships", Rows());
+                tree.NotifyRowTapped(0, null);
+                await Until(() => Rows().Contains("1 Shakes"));
+                tree.NotifyRowTapped(1, null);
+                await Until(() => Rows().Contains("2 Omega"));
+                Assert.Equal("0 Nutrition, 1 Vitamins, 2 Daily Multivitamin, 2 Omega-3 Softgels, 1 Shakes, 0 Personal Care, 0 Memberships", Rows());
+                tree.NotifyRowTapped(0, null);
+                Assert.Equal("0 Nutrition, 0 Personal Care, 0 Memberships", Rows());
             });
         }
 

@@ -109,6 +109,8 @@ namespace ZalveTo.Recruitment.Core
             Current.ShippingAndTax = 0;
             Current.Payment = null;
             Current.PaymentForTNAllAccess = null;
+            Current.ShippingAddress = new Address();
+            Current.BillingAddress = new Address();
             CartChanged?.Invoke();
         }
 

@@ -18,7 +18,7 @@ namespace ZalveTo.Recruitment.Forms
             propertyChanged: (b, o, n) => ((AgreementView)b)._acceptance.Text = (string)n);
 
         readonly Label _terms = new Label();
-        readonly Label _acceptance = new Label { Text = "I accept the terms", VerticalOptions = LayoutOptions.Center };
+        readonly Label _acceptance = new Label { Text = "I accept the terms", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.FillAndExpand };
         readonly Switch _switch = new Switch();
 
         public event EventHandler AcceptedChanged;
@@ -49,7 +49,7 @@ namespace ZalveTo.Recruitment.Forms
                 Children =
                 {
                     _terms,
-                    new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _switch, _acceptance } }
+                    new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _acceptance, _switch } }
                 }
             };
         }

@@ -90,13 +90,13 @@ namespace ZalveTo.Recruitment.Forms
         }
 
         /// <summary>
-        /// Lays the steps out again with only the given step open (if it can be shown).
+        /// Lays the steps out again after a visibility change: the open step stays open (given
+        /// step included), every other step's content is closed.
         /// </summary>
         public void RefreshSteps(WizardStep step, bool animated)
         {
-            var index = Steps.IndexOf(step);
-            if (index >= 0 && IsAvailable(step))
-                Show(index);
+            for (int i = 0; i < Steps.Count; i++)
+                Steps[i].ContentView.IsVisible = i == CurrentStep && IsAvailable(Steps[i]);
         }
 
         public void RemoveStep(WizardStep step)

@@ -61,6 +61,7 @@ namespace ZalveTo.Recruitment.ViewModels
                 return validations;
             }
 
+            WasValidated = true;
             foreach (var field in Fields)
             {
                 var validation = field.Validate();
@@ -69,7 +70,6 @@ namespace ZalveTo.Recruitment.ViewModels
                     validations.Add(validation);
                 }
             }
-            WasValidated = true;
             return validations;
         }
 

@@ -19,6 +19,9 @@ namespace Stubs.Phone
         static int _http;
         static int _threadId = -1;
         static SynchronizationContext _context;
+        // True in the work the main thread started (it flows into awaits, Task.Run and timers), so a
+        // test host's or an in-process server's own Task.Delay does not count.
+        static readonly AsyncLocal<bool> AppFlow = new AsyncLocal<bool>();
 
         // Exceptions thrown by main-thread work since the last command (shown on the screen).
         public static readonly List<Exception> Errors = new List<Exception>();
@@ -42,6 +45,8 @@ namespace Stubs.Phone
                     }), (name, a, b) => name == "System.Net.Http.Request" || name == "System.Net.Http.Response");
             }));
             new DelayTracker();
+            PoolSamples.Enqueue((DateTime.UtcNow, PoolBusy()));
+            new Thread(Sample) { IsBackground = true, Name = "phone: thread-pool sampler" }.Start();
         }
 
         public static void Post(Action action)
@@ -61,9 +66,11 @@ namespace Stubs.Phone
         {
             var oldId = _threadId;
             var oldContext = SynchronizationContext.Current;
+            bool oldFlow = AppFlow.Value;
             _threadId = Environment.CurrentManagedThreadId;
             SynchronizationContext.SetSynchronizationContext(_context);
-            return new Leave(() => { _threadId = oldId; SynchronizationContext.SetSynchronizationContext(oldContext); });
+            AppFlow.Value = true;
+            return new Leave(() => { _threadId = oldId; SynchronizationContext.SetSynchronizationContext(oldContext); AppFlow.Value = oldFlow; });
         }
 
         // Runs the queued work and the timers that are due; true when anything ran.
@@ -120,26 +127,56 @@ namespace Stubs.Phone
 
         // Something is still going on: queued work, a timer due within ~2 s, an animation, an HTTP
         // request, a Task.Delay or thread-pool work (the app's Task.Run before and after its requests).
-        public static bool Busy
+        public static bool Busy => BusyWith() != null;
+
+        // What keeps the phone busy, or null. Thread-pool threads that stay busy for seconds (a test
+        // host's blocking reader, a server's loop) are the baseline: only work above it counts.
+        public static string BusyWith()
         {
-            get
+            lock (Gate)
             {
-                lock (Gate)
+                if (Work.Count > 0)
+                    return "main-thread work";
+                if (TickerOn)
+                    return "an animation";
+                var soon = DateTime.UtcNow.AddSeconds(2);
+                if (Timers.Any(t => !t.Fired && !t.Ticker && t.Due <= soon))
+                    return "a timer";
+            }
+            lock (Delays)
+                if (Delays.Values.Any(started => started > DateTime.UtcNow.AddSeconds(-30)))
+                    return "a Task.Delay";
+            if (_http > 0)
+                return "an HTTP request";
+            if (ThreadPool.PendingWorkItemCount > 0)
+                return "queued thread-pool work";
+            lock (PoolSamples)
+                return PoolBusy() > PoolSamples.Min(p => p.busy) ? "thread-pool work" : null;
+        }
+
+        static readonly Queue<(DateTime at, int busy)> PoolSamples = new Queue<(DateTime, int)>();
+
+        static int PoolBusy()
+        {
+            ThreadPool.GetAvailableThreads(out int free, out _);
+            ThreadPool.GetMaxThreads(out int max, out _);
+            return max - free;
+        }
+
+        // Samples the busy pool threads every 50 ms on a thread of its own; the least of the last
+        // 3 s is the baseline.
+        static void Sample()
+        {
+            while (true)
+            {
+                var now = DateTime.UtcNow;
+                lock (PoolSamples)
                 {
-                    if (Work.Count > 0 || TickerOn)
-                        return true;
-                    var soon = DateTime.UtcNow.AddSeconds(2);
-                    if (Timers.Any(t => !t.Fired && !t.Ticker && t.Due <= soon))
-                        return true;
+                    PoolSamples.Enqueue((now, PoolBusy()));
+                    while (PoolSamples.Peek().at < now.AddSeconds(-3))
+                        PoolSamples.Dequeue();
                 }
-                lock (Delays)
-                    if (Delays.Values.Any(started => started > DateTime.UtcNow.AddSeconds(-30)))
-                        return true;
-                if (_http > 0 || ThreadPool.PendingWorkItemCount > 0)
-                    return true;
-                ThreadPool.GetAvailableThreads(out int free, out _);
-                ThreadPool.GetMaxThreads(out int max, out _);
-                return max - free > (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+                Thread.Sleep(50);
             }
         }
 
@@ -164,6 +201,7 @@ namespace Stubs.Phone
                     return true;
                 Signal.WaitOne(15);
             }
+            Console.Error.WriteLine($"[phone] not idle after {max.TotalSeconds:0} s: {BusyWith() ?? "layout"}");
             return false;
         }
 
@@ -205,7 +243,8 @@ namespace Stubs.Phone
             public override SynchronizationContext CreateCopy() => this;
         }
 
-        // Follows Task.Delay through the task library's own event source.
+        // Follows Task.Delay through the task library's own event source. Only the app's own delays
+        // count: those begun on the main thread or in work it started (a host's delays elsewhere don't).
         class DelayTracker : EventListener
         {
             protected override void OnEventSourceCreated(EventSource source)
@@ -216,7 +255,7 @@ namespace Stubs.Phone
 
             protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                if (e.EventName == "TraceOperationBegin" && e.Payload.Count > 1 && (e.Payload[1] as string) == "Task.Delay")
+                if (e.EventName == "TraceOperationBegin" && (IsMainThread || AppFlow.Value) && e.Payload.Count > 1 && (e.Payload[1] as string) == "Task.Delay")
                     lock (Delays) Delays[(int)e.Payload[0]] = DateTime.UtcNow;
                 else if (e.EventName == "TraceOperationEnd" && e.Payload.Count > 0)
                 {

@@ -50,8 +50,11 @@ namespace Stubs.Phone
                 sb.Append("toolbar: " + string.Join(" ", tools.Select(t => $"[{t.Line}]"))).Append('\n');
             if (PhonePlatform.Status.Count > 0)
                 sb.Append("status: " + string.Join(" | ", PhonePlatform.Status.Select(s => $"{s.Key} {s.Value}"))).Append('\n');
+            // An x:Name is shown where it tells the element apart (cells made from one template repeat theirs).
+            var unique = items.Where(i => i.Name != null).GroupBy(i => i.Name).Where(g => g.Count() == 1).Select(g => g.Key).ToHashSet();
             foreach (var item in items.Where(i => i.Tool == null))
-                sb.Append(new string(' ', item.Depth * 2)).Append(item.Line).Append('\n');
+                sb.Append(new string(' ', item.Depth * 2)).Append(unique.Contains(item.Name) && item.Line.IndexOf(':') is int at && at > 0
+                    ? item.Line.Insert(at, " #" + item.Name) : item.Line).Append('\n');
             foreach (var dialog in PhonePlatform.Dialogs)
                 if (dialog is AlertArguments a)
                     sb.Append(Dialog("alert", a.Title, a.Message, a.Accept, a.Cancel));
@@ -96,7 +99,7 @@ namespace Stubs.Phone
                         if (view != null)
                             texts.AddRange(Walk(view).Select(i => i.Text));
                     texts = texts.Where(t => !string.IsNullOrEmpty(t)).ToList();
-                    string line = string.Join(" ", texts.Take(2)) + (Badges.TryGetValue(tool, out var badge) && !string.IsNullOrEmpty(badge) ? $" ({badge})" : "");
+                    string line = texts.FirstOrDefault() + (Badges.TryGetValue(tool, out var badge) && !string.IsNullOrEmpty(badge) ? $" ({badge})" : "");
                     w.Items.Add(new Item { Kind = "tool", Tool = tool, Element = tool, Text = texts.FirstOrDefault(), Texts = texts, Line = line, Name = names ? NameOf(tool) : null });
                 }
             }
@@ -132,9 +135,8 @@ namespace Stubs.Phone
                 item.Texts.Add(text);
                 if (kind != "label" && _last?.Kind == "label")
                     item.Beside = _last.Text;
-                string name = item.Name != null ? " #" + item.Name : "";
                 string off = e is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "";
-                item.Line = $"{kind}{name}: {line}{off}";
+                item.Line = $"{kind}: {line}{off}";
                 Items.Add(item);
                 _last = item;
                 return item;

@@ -21,6 +21,7 @@ using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Contacts;
 using ZalveTo.Recruitment.Core.Services;
 using ZalveTo.Recruitment.Forms;
+using Address = ZalveTo.Recruitment.Core.Contacts.Address;
 using ContactPhone = ZalveTo.Recruitment.Core.Contacts.Phone;
 
 namespace Stubs.Phone

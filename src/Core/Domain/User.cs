@@ -1,7 +1,7 @@
 /*
  * The logged-in customer as the server describes it, and the format checks for the numbers that
- * identify people: an IMD number is "AAA-AAA-AAA" or, as the app formats it, "AAA-AA-AAAA"; an SSN
- * has nine digits.
+ * identify people: an IMD number is "AAA-AA-AAAA" as the app formats it,
+ * and an SSN has nine digits.
  */
 using System.Text.RegularExpressions;
 
@@ -20,7 +20,7 @@ namespace ZalveTo.Recruitment.Core.Domain
         // Checked before login, when the server's patterns are not loaded yet.
         public static bool IMDIsValid(string imdNumber)
         {
-            return imdNumber != null && Regex.IsMatch(imdNumber, "^[A-Za-z0-9]{3}-([A-Za-z0-9]{3}-[A-Za-z0-9]{3}|[A-Za-z0-9]{2}-[A-Za-z0-9]{4})$");
+            return imdNumber != null && Regex.IsMatch(imdNumber, "^[A-Za-z0-9]{3}-[A-Za-z0-9]{2}-[A-Za-z0-9]{4}$");
         }
 
         public static bool SNNIsValid(string ssn)

@@ -147,6 +147,7 @@ namespace ZalveTo.Recruitment.ViewModels.Application
                 paymentMethod.CHName = ACHName.Value;
                 paymentMethod.CHNumber = ACHAccountNumber.Value;
                 paymentMethod.CHRoutingNumber = ACHRoutingNumber.Value;
+                paymentMethod.ImageOfCheck = CheckImage;
             }
 
             paymentMethod.CreditCard = UseCreditCard;

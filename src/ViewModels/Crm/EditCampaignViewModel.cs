@@ -319,17 +319,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
 
             var videos = new List<CampaignVideo>();
 
-            if (VideosSelected == 0) {
-                foreach (var g in TopVideosGroup) {
-                    var selectedVideos = g.Where(a => a.IsSelected == true).ToList();
-                    videos.AddRange(selectedVideos);
-                }
-            } else {
-                foreach (var g in FavoritesVideosGroup) {
-                    var selectedVideos = g.Where(a => a.IsSelected == true).ToList();
-                    videos.AddRange(selectedVideos);
-                }
-            }
+            videos.AddRange(_videos.Where(v => v.IsSelected));
 
 
             if (!IncludeSavingGuidebook && !ApplyFromCampaign && videos.Count == 0) {
