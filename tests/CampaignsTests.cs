@@ -45,7 +45,7 @@ namespace QUABETO.Recruitment.Tests
         List<Campaign> ServerCampaigns() => _host.Call(() => IOC.Get<ICampaignService>().GetCampaignsForContact(_contact.ContactId));
 
         [Fact]
-        public void Create_from_a_contacts_details_stores_the_ticked_videos()
+        public void CreateFromAContactsDetailsStoresTheTickedVideos()
         {
             var details = _host.Open<ContactDetailsViewModel>(_args);
             _host.Run(() => details.AddCampaignCommand.Execute(null));
@@ -73,7 +73,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void A_new_order_saved_is_the_order_on_the_next_visit()
+        public void ANewOrderSavedIsTheOrderOnTheNextVisit()
         {
             var campaign = NewCampaign(1, 2, 4);
             var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
@@ -89,7 +89,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Send_by_sms_and_email_shows_the_first_name_and_the_url()
+        public void SendBySmsAndEmailShowsTheFirstNameAndTheUrl()
         {
             var campaign = NewCampaign(1);
             var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
@@ -102,7 +102,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void An_edit_of_the_name_and_videos_is_stored()
+        public void AnEditOfTheNameAndVideosIsStored()
         {
             var campaign = NewCampaign(1, 5);
             var edit = OpenEdit(With(campaign));
@@ -120,7 +120,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Delete_confirmed_removes_the_campaign_from_the_contacts_details()
+        public void DeleteConfirmedRemovesTheCampaignFromTheContactsDetails()
         {
             var campaign = NewCampaign(1);
             var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
@@ -133,7 +133,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Favourites_saved_are_the_favorites_of_the_next_campaign()
+        public void FavouritesSavedAreTheFavoritesOfTheNextCampaign()
         {
             var favorites = _host.Open<FavoritesVideoViewModel>(new Dictionary<string, object> { { "ContactType", ContactType.Prospect } });
             _host.WaitFor(() => favorites.FavoritesVideosGroup.Count > 0 && !favorites.IsBusy);
@@ -152,7 +152,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void A_campaign_alert_opens_that_campaigns_details()
+        public void ACampaignAlertOpensThatCampaignsDetails()
         {
             var campaign = NewCampaign(1);
             _host.ServerContacts(ContactType.Prospect);
@@ -165,7 +165,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Groups_keep_the_videos_by_group_and_only_expanded_groups_show_them()
+        public void GroupsKeepTheVideosByGroupAndOnlyExpandedGroupsShowThem()
         {
             var videos = new List<CampaignVideo>
             {

@@ -115,7 +115,7 @@ namespace QUABETO.Recruitment.Tests
         static Dictionary<string, object> Args(params (string, object)[] pairs) => pairs.ToDictionary(p => p.Item1, p => p.Item2);
 
         [Fact]
-        public void Lists_show_the_servers_contacts_of_each_type_and_narrow_by_name_and_status()
+        public void ListsShowTheServersContactsOfEachTypeAndNarrowByNameAndStatus()
         {
             var imd = _host.NewContact(ContactType.Imd, "Imdlister");
             var prospects = _host.Open<ContactsViewModel>(Args(("ContactType", ContactType.Prospect)));
@@ -134,7 +134,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Add_by_hand_stores_the_contact_after_the_confirmation()
+        public void AddByHandStoresTheContactAfterTheConfirmation()
         {
             var form = _host.Open<EditContactViewModel>(Args(("Contact", new Contact { ContactId = Consts.DefaultId }), ("ContactType", ContactType.Imd)));
             form.SaveCommand.Execute(null);
@@ -163,7 +163,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void An_edit_is_stored_and_shown_and_delete_removes_the_contact()
+        public void AnEditIsStoredAndShownAndDeleteRemovesTheContact()
         {
             var contact = _host.NewContact(ContactType.Prospect, "Editme");
             var form = _host.Open<EditContactViewModel>(Args(("Contact", contact), ("ContactType", ContactType.Prospect)));
@@ -182,7 +182,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Import_from_the_device_fills_the_edit_form_and_saving_stores_it()
+        public void ImportFromTheDeviceFillsTheEditFormAndSavingStoresIt()
         {
             var select = _host.Open<SelectDeviceContactViewModel>(Args(("ContactType", ContactType.Prospect)));
             if (UserDialogsImpl.Current?.Title == "Permission")
@@ -205,7 +205,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Add_an_imd_by_number_opens_the_servers_imd_or_says_why_not()
+        public void AddAnImdByNumberOpensTheServersImdOrSaysWhyNot()
         {
             var lookup = _host.Open<NewImdContactViewModel>(Args(("ContactType", ContactType.Imd)));
             lookup.AddCommand.Execute(null);
@@ -226,7 +226,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Call_sms_email_and_calendar_reach_the_phone()
+        public void CallSmsEmailAndCalendarReachThePhone()
         {
             var contact = _host.NewContact(ContactType.Prospect, "Reachme", "602-555-0101");
             var details = _host.Open<ContactDetailsViewModel>(Args(("Contact", contact), ("ContactType", ContactType.Prospect)));
@@ -250,7 +250,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Notes_are_added_edited_deleted_and_listed_newest_first()
+        public void NotesAreAddedEditedDeletedAndListedNewestFirst()
         {
             var contact = _host.NewContact(ContactType.Prospect, "Noted");
             var args = Args(("Contact", contact), ("ContactType", ContactType.Prospect));
@@ -280,7 +280,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void Filtering_matches_any_word_in_either_name_and_the_status_filter_sorts_by_first_name()
+        public void FilteringMatchesAnyWordInEitherNameAndTheStatusFilterSortsByFirstName()
         {
             var list = _host.Open<ContactsViewModel>(Args(("ContactType", ContactType.Prospect)));
             list.Contacts = new System.Collections.ObjectModel.ObservableCollection<Contact>
@@ -299,7 +299,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void The_contact_form_checks_its_fields()
+        public void TheContactFormChecksItsFields()
         {
             var form = _host.Open<EditContactViewModel>(Args(("Contact", new Contact { ContactId = Consts.DefaultId }), ("ContactType", ContactType.Prospect)));
             form.FirstName.Value = "Val";
