@@ -53,7 +53,6 @@ namespace IdentityModel.Client
         public TokenResponse(HttpStatusCode statusCode, string reason, string content)
         {
             HttpStatusCode = statusCode;
-            HttpErrorReason = reason;
             try
             {
                 Json = string.IsNullOrEmpty(content) ? null : JObject.Parse(content);
@@ -65,7 +64,6 @@ namespace IdentityModel.Client
         }
 
         public HttpStatusCode HttpStatusCode { get; }
-        public string HttpErrorReason { get; }
         public JObject Json { get; }
         public bool IsError => HttpStatusCode != HttpStatusCode.OK || Json?["error"] != null;
         public string AccessToken => Json?.Value<string>("access_token");

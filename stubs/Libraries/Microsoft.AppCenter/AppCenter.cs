@@ -1,4 +1,4 @@
-// Stands in for Microsoft.AppCenter (Start, Analytics, Crashes): there is no App Center service here, so it records the start and writes reports to stderr.
+// Stands in for Microsoft.AppCenter (Start, Analytics, Crashes): there is no App Center service here, so it writes the start and the reports to stderr.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +7,8 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        public static bool Configured { get; private set; }
-
         public static void Start(string appSecret, params Type[] services)
         {
-            Configured = true;
             Log("AppCenter started with " + string.Join(", ", services.Select(s => s.Name)));
         }
 

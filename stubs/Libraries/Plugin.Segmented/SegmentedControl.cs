@@ -11,22 +11,12 @@ namespace Plugin.Segmented.Control
     {
         public static readonly BindableProperty SelectedSegmentProperty = BindableProperty.Create(
             nameof(SelectedSegment), typeof(int), typeof(SegmentedControl), 0, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((SegmentedControl)b).OnSegmentSelected?.Invoke(b,
-                new SegmentSelectEventArgs { OldValue = (int)o, NewValue = (int)n }));
+            propertyChanged: (b, o, n) => ((SegmentedControl)b).OnSegmentSelected?.Invoke(b, new SegmentSelectEventArgs()));
 
         public static readonly BindableProperty ChildrenProperty = BindableProperty.Create(
             nameof(Children), typeof(IList<SegmentedControlOption>), typeof(SegmentedControl),
             defaultValueCreator: b => new List<SegmentedControlOption>(),
             propertyChanged: (b, o, n) => ((SegmentedControl)b).OnBindingContextChanged());
-
-        public static readonly BindableProperty TintColorProperty = BindableProperty.Create(
-            nameof(TintColor), typeof(Color), typeof(SegmentedControl), Color.Default);
-
-        public static readonly BindableProperty SelectedTextColorProperty = BindableProperty.Create(
-            nameof(SelectedTextColor), typeof(Color), typeof(SegmentedControl), Color.Default);
-
-        public static readonly BindableProperty DisabledColorProperty = BindableProperty.Create(
-            nameof(DisabledColor), typeof(Color), typeof(SegmentedControl), Color.Default);
 
         public event EventHandler<SegmentSelectEventArgs> OnSegmentSelected;
 
@@ -40,24 +30,6 @@ namespace Plugin.Segmented.Control
         {
             get => (IList<SegmentedControlOption>)GetValue(ChildrenProperty);
             set => SetValue(ChildrenProperty, value);
-        }
-
-        public Color TintColor
-        {
-            get => (Color)GetValue(TintColorProperty);
-            set => SetValue(TintColorProperty, value);
-        }
-
-        public Color SelectedTextColor
-        {
-            get => (Color)GetValue(SelectedTextColorProperty);
-            set => SetValue(SelectedTextColorProperty, value);
-        }
-
-        public Color DisabledColor
-        {
-            get => (Color)GetValue(DisabledColorProperty);
-            set => SetValue(DisabledColorProperty, value);
         }
 
         // The options are not in the visual tree, so they get the control's binding context here.
@@ -87,8 +59,6 @@ namespace Plugin.Segmented.Event
 {
     public class SegmentSelectEventArgs : EventArgs
     {
-        public int NewValue { get; set; }
-        public int OldValue { get; set; }
     }
 }
 
