@@ -18,11 +18,3 @@ namespace ZalveTo.Recruitment.Core.Rest
 		public Exception Exception { get; set; }
     }
 }
-
-namespace ZalveTo.Recruitment.Core.Rest
-{
-    internal class RestResponse<T> : RestResponse, IRestResponse<T>
-    {
-        public T Content { get; set; }
-    }
-}

@@ -1,6 +1,6 @@
 /*
  * The video player view: holds the source, plays it at once when AutoPlay is set, and reports its
- * State (Idle without a source, Prepared with one, then Playing, Paused or Completed).
+ * State (Idle without a source, Prepared with one, Playing once it plays).
  */
 using Xamarin.Forms;
 
@@ -19,9 +19,6 @@ namespace ZalveTo.Recruitment.Forms.Common.Video
         public static readonly BindableProperty StateProperty = BindableProperty.Create(
             nameof(State), typeof(PlayerState), typeof(VideoPlayer), PlayerState.Idle);
 
-        public static readonly BindableProperty FillModeProperty = BindableProperty.Create(
-            nameof(FillMode), typeof(FillMode), typeof(VideoPlayer), FillMode.ResizeAspect);
-
         public VideoSource Source
         {
             get => (VideoSource)GetValue(SourceProperty);
@@ -38,30 +35,6 @@ namespace ZalveTo.Recruitment.Forms.Common.Video
         {
             get => (PlayerState)GetValue(StateProperty);
             private set => SetValue(StateProperty, value);
-        }
-
-        public FillMode FillMode
-        {
-            get => (FillMode)GetValue(FillModeProperty);
-            set => SetValue(FillModeProperty, value);
-        }
-
-        public void Play()
-        {
-            if (Source != null)
-                State = PlayerState.Playing;
-        }
-
-        public void Pause()
-        {
-            if (State == PlayerState.Playing)
-                State = PlayerState.Paused;
-        }
-
-        public void Stop()
-        {
-            if (Source != null)
-                State = PlayerState.Completed;
         }
 
         void OnSourceChanged()
