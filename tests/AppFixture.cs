@@ -67,6 +67,16 @@ namespace QUABETO.Recruitment.Tests
             return Commands.Run(command);
         }
 
+        /// <summary>
+        /// Waits, inside work run on the main thread, until the condition holds (10 s at most).
+        /// </summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                await Task.Delay(50);
+            Assert.True(condition(), "timed out");
+        }
+
         public void LogIn()
         {
             Run(async () =>

@@ -90,18 +90,11 @@ namespace QUABETO.Recruitment.Tests
             payment.CCExpDateYear.Value = (DateTime.Today.Year + 2).ToString();
         }
 
-        static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                await Task.Delay(50);
-            Assert.True(condition(), "timed out");
-        }
-
         static async Task<string> Terms(PaymentMode mode)
         {
             var vm = new TermsAndConditionsViewModel { PaymentMode = mode };
             vm.OnViewAppearing();
-            await Until(() => vm.Terms != "");
+            await AppFixture.Until(() => vm.Terms != "");
             return vm.Terms;
         }
 
@@ -117,7 +110,7 @@ namespace QUABETO.Recruitment.Tests
             codes.Clear();
             w.Host.SignatureImage = new byte[] { 1, 2, 3 };
             w.Host.SaveCommand.Execute(null);
-            await Until(() => message != null || codes.Count > 0);
+            await AppFixture.Until(() => message != null || codes.Count > 0);
             Assert.Empty(codes);
             Assert.StartsWith("Thank you", message);
             return message;
@@ -171,7 +164,7 @@ namespace QUABETO.Recruitment.Tests
             {
                 w = new Wizard(false, false);
                 w.FillFirstSteps("Achim", 0, 0);
-                await Until(() => w.Payment.Terms != "");
+                await AppFixture.Until(() => w.Payment.Terms != "");
                 Assert.Contains("ACH Authorization", w.Payment.Terms);
                 w.Payment.OnViewAppearing();
                 w.Payment.PaymentSelected = 1;
@@ -186,7 +179,7 @@ namespace QUABETO.Recruitment.Tests
                 _app.Phone("answer Allow");
             _app.Run(async () =>
             {
-                await Until(() => w.Payment.CheckImage != null);
+                await AppFixture.Until(() => w.Payment.CheckImage != null);
                 Close(w.Payment);
                 await Send(w);
             });

@@ -30,13 +30,6 @@ namespace QUABETO.Recruitment.Tests
             app.LogIn();
         }
 
-        static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                await Task.Delay(50);
-            Assert.True(condition(), "timed out");
-        }
-
         // The children of an element as the menu's tree asks for them, picked by name.
         static async Task<T> Child<T>(ProductsMenuViewModel menu, object parent, string name)
         {
@@ -124,9 +117,9 @@ namespace QUABETO.Recruitment.Tests
                 await tree.Load(menu.GetChildrenOfElement);
                 Assert.Equal("0 Nutrition, 0 Personal Care, 0 Memberships", Rows());
                 tree.NotifyRowTapped(0, null);
-                await Until(() => Rows().Contains("1 Shakes"));
+                await AppFixture.Until(() => Rows().Contains("1 Shakes"));
                 tree.NotifyRowTapped(1, null);
-                await Until(() => Rows().Contains("2 Omega"));
+                await AppFixture.Until(() => Rows().Contains("2 Omega"));
                 Assert.Equal("0 Nutrition, 1 Vitamins, 2 Daily Multivitamin, 2 Omega-3 Softgels, 1 Shakes, 0 Personal Care, 0 Memberships", Rows());
                 tree.NotifyRowTapped(0, null);
                 Assert.Equal("0 Nutrition, 0 Personal Care, 0 Memberships", Rows());
@@ -153,14 +146,14 @@ namespace QUABETO.Recruitment.Tests
 
                 var cart = new CartViewModel();
                 cart.OnViewAppearing();
-                await Until(() => !cart.IsBusy);
+                await AppFixture.Until(() => !cart.IsBusy);
                 Assert.Equal(new[] { "Daily Multivitamin", "Omega-3 Softgels" }, cart.CartItems.Select(i => i.Product.Name));
                 Assert.Equal(45m, cart.Ppv);
                 Assert.Equal(5.95 + 0.75 * 0.9, cart.ShippingAndTax, 0.006);   // base + per pound, no tax before an address
                 Assert.Equal(54.90m + (decimal)cart.ShippingAndTax, cart.Subtotal);
 
                 cart.RemoveProduct(cart.CartItems[1]);
-                await Until(() => !cart.IsBusy);
+                await AppFixture.Until(() => !cart.IsBusy);
                 Assert.Single(cart.CartItems);
                 Assert.Equal(5.95 + 0.75 * 0.5, cart.ShippingAndTax, 0.006);
                 Assert.Equal(29.95m, CartService.GetSubtotal());
@@ -190,7 +183,7 @@ namespace QUABETO.Recruitment.Tests
                 var allAccess = new PaymentTNAllAccessViewModel();
                 host.Children.AddRange(new BaseViewModel[] { cart, delivery, payment, allAccess });
                 host.OnViewAppearing();
-                await Until(() => !cart.IsBusy);
+                await AppFixture.Until(() => !cart.IsBusy);
                 Assert.Equal(new[] { "Daily Multivitamin" }, payment.PaymentItems.Select(i => i.Item));
                 Assert.Equal(new[] { "All Access (monthly)" }, allAccess.PaymentItems.Select(i => i.Item));
 
@@ -222,7 +215,7 @@ namespace QUABETO.Recruitment.Tests
                 host.ResultsHandler = r => errors.AddRange(r.Select(x => x.Message));
                 host.NavigationHandler = (type, args, modal) => { Assert.Equal(typeof(SHCompleteViewModel), type); sent = (string)args["message"]; };
                 host.SaveCommand.Execute(null);
-                await Until(() => sent != null || errors.Count > 0);
+                await AppFixture.Until(() => sent != null || errors.Count > 0);
                 host.OnViewDisappearing();
                 return (sent, errors);
             });

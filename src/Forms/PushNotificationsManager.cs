@@ -11,14 +11,19 @@ namespace ZalveTo.Recruitment.Forms
 
         public event Action RegistrationSucceeded;
 
+        INotificable _notifications;
+
+        // The device's push service, asked for once, when first used.
         INotificable Notifications
         {
             get
             {
-                var notifications = IOC.Get<INotificable>();
-                notifications.RegisterRemoteNotificationsSucceeded -= OnRegistered;
-                notifications.RegisterRemoteNotificationsSucceeded += OnRegistered;
-                return notifications;
+                if (_notifications == null)
+                {
+                    _notifications = IOC.Get<INotificable>();
+                    _notifications.RegisterRemoteNotificationsSucceeded += () => RegistrationSucceeded?.Invoke();
+                }
+                return _notifications;
             }
         }
 
@@ -30,11 +35,6 @@ namespace ZalveTo.Recruitment.Forms
         public void Unregister(string tag)
         {
             Notifications.Unregister(tag);
-        }
-
-        void OnRegistered()
-        {
-            RegistrationSucceeded?.Invoke();
         }
     }
 }

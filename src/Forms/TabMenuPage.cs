@@ -2,6 +2,7 @@
  * The tab menu shown after login: one tab for each TabbedViewModelType, in that order, each with
  * its own navigation stack. Pages that want the whole screen set HasTabbar to false.
  */
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using ZalveTo.Recruitment.ViewModels;
 
@@ -29,20 +30,12 @@ namespace ZalveTo.Recruitment.Forms
             page.SetValue(HasTabbarProperty, value);
         }
 
-        public static bool GetHasTabbar(BindableObject page)
-        {
-            return (bool)page.GetValue(HasTabbarProperty);
-        }
-
         /// <summary>
         /// Shows the Products tab with the catalogue on top of its login page.
         /// </summary>
         public async void SwitchToProductsMenu()
         {
-            var tab = (NavigationPage)Children[(int)TabbedViewModelType.ProductsVm];
-            CurrentPage = tab;
-            await tab.PopToRootAsync(false);
-            await tab.PushAsync(Wapps.Forms.ViewsManager.CreateView<ProductsMenuViewModel>());
+            await ShowProductsMenu(true);
         }
 
         /// <summary>
@@ -50,11 +43,17 @@ namespace ZalveTo.Recruitment.Forms
         /// </summary>
         public async void SwitchToCart()
         {
+            var tab = await ShowProductsMenu(false);
+            await tab.PushAsync(Wapps.Forms.ViewsManager.CreateView<ShoppingCartViewModel>());
+        }
+
+        async Task<NavigationPage> ShowProductsMenu(bool animated)
+        {
             var tab = (NavigationPage)Children[(int)TabbedViewModelType.ProductsVm];
             CurrentPage = tab;
             await tab.PopToRootAsync(false);
-            await tab.PushAsync(Wapps.Forms.ViewsManager.CreateView<ProductsMenuViewModel>(), false);
-            await tab.PushAsync(Wapps.Forms.ViewsManager.CreateView<ShoppingCartViewModel>());
+            await tab.PushAsync(Wapps.Forms.ViewsManager.CreateView<ProductsMenuViewModel>(), animated);
+            return tab;
         }
 
         void AddTab<TViewModel>(string title)
