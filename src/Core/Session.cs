@@ -1,6 +1,7 @@
 /*
  * The logged-in session: the bearer token and its expiry, the customer and the shopping cart. The
  * token, expiry and customer are saved in Settings, so a restart of the app resumes the session.
+ * Logout clears the token and its expiry; the customer stays until the next login replaces it.
  */
 using System;
 using Newtonsoft.Json;
@@ -43,7 +44,6 @@ namespace ZalveTo.Recruitment.Core
         {
             _loggedUserToken = null;
             _expirationToken = DateTime.MinValue;
-            _user = null;
             Save();
         }
 

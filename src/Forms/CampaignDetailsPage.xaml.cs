@@ -56,7 +56,6 @@ namespace ZalveTo.Recruitment.Forms
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			LblUrl.Text = ViewModel.Campaign.CampaignURL;
 
 			if(!_fistTime && Device.RuntimePlatform == Device.Android)
 			{

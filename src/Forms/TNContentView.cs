@@ -1,9 +1,10 @@
 /*
  * Base of the views that make up a wizard's steps. It holds the step's view model and hands the
- * view model's validation results to ViewModel_Validated.
+ * view model's validation results to ViewModel_Validated, which shows them as an alert.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using ZalveTo.Recruitment.ViewModels;
 
@@ -31,6 +32,9 @@ namespace ZalveTo.Recruitment.Forms
 
         protected virtual void ViewModel_Validated(object sender, IList<ValidationResult> results)
         {
+            var result = results.FirstOrDefault();
+            if (result != null)
+                Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", result.Message, "Ok");
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for the phone's device services that the app binds through IOC and DependencyService: orientation, messaging, downloads, files, badge, address book, keyboard, push, calendar, signature pad, toolbar badges, camera.
+// Stands in for the phone's device services that the app binds through IOC and DependencyService: orientation, messaging, downloads, files, badge, address book, keyboard, push, calendar, signature pad, toolbar badges, camera; and for the video player's renderer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +11,7 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using LibVLCSharp.Shared;
 using Ninject.Modules;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -21,6 +22,7 @@ using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Contacts;
 using ZalveTo.Recruitment.Core.Services;
 using ZalveTo.Recruitment.Forms;
+using ZalveTo.Recruitment.Forms.Common.Video;
 using Address = ZalveTo.Recruitment.Core.Contacts.Address;
 using ContactPhone = ZalveTo.Recruitment.Core.Contacts.Phone;
 
@@ -36,6 +38,7 @@ namespace Stubs.Phone
             DependencyService.Register<IToolbarItemBadgeService, ToolbarBadges>();
             CrossMedia.Current = new Camera();
             Renderers.Add(e => (e as SignatureView)?.InternalSetup(() => new MemoryStream(SignaturePad.Of((SignatureView)e).Png())));
+            Renderers.Add(VideoRenderer.Attach);
             Screen.Views.Add(e => e is SignatureView sv ? new[] { "signature", null, SignaturePad.Of(sv).Describe() } : null);
             Commands.Verbs["draw"] = SignaturePad.Draw;
             Commands.Verbs["push"] = Push.Arrive;
@@ -310,6 +313,57 @@ namespace Stubs.Phone
             crc ^= 0xFFFFFFFF;
             s.Write(new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
         }
+    }
+
+    // The video player's renderer: opens the player's source with libvlc as VideoPage's player does, plays it when
+    // AutoPlay is set or when the player is tapped (its play / pause control), and sets State from the player's events.
+    class VideoRenderer
+    {
+        readonly VideoPlayer _view;
+        MediaPlayer _player;
+        string _source;
+
+        VideoRenderer(VideoPlayer view)
+        {
+            _view = view;
+            view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => { if (_player?.IsPlaying == true) _player.Pause(); else _player?.Play(); }) });
+            view.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(VideoPlayer.Source) || e.PropertyName == nameof(VideoPlayer.AutoPlay))
+                    MainThread.Post(Load);
+            };
+            Load();
+        }
+
+        public static void Attach(Element e)
+        {
+            if (e is VideoPlayer view)
+                new VideoRenderer(view);
+        }
+
+        void Load()
+        {
+            string source = _view.Source?.ToString();
+            if (source != _source)
+            {
+                _player?.Stop();
+                _player = null;
+                _source = source;
+                if (source != null)
+                {
+                    LibVLCSharp.Shared.Core.Initialize();
+                    _player = new MediaPlayer(new Media(new LibVLC(), source, FromType.FromLocation));
+                    _player.Playing += (s, e) => Set(PlayerState.Playing);
+                    _player.Paused += (s, e) => Set(PlayerState.Paused);
+                    _player.EndReached += (s, e) => Set(PlayerState.Completed);
+                    _player.EncounteredError += (s, e) => Set(PlayerState.Error);
+                }
+            }
+            if (_player != null && _view.AutoPlay && !_player.IsPlaying)
+                _player.Play();
+        }
+
+        void Set(PlayerState state) => MainThread.Post(() => _view.State = state);
     }
 
     // A push notification as the platform's push handler gets it.

@@ -1,14 +1,17 @@
 /*
  * Sends a RestRequest with HttpClient to a base address joined with the request's relative path,
  * and fills a RestResponse: the raw text always, the typed content when the body has its shape,
- * and the exception when the call failed or a success body could not be read.
+ * and the exception when the call failed (a WebException when the server could not be reached) or
+ * a success body could not be read.
  */
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
+using ZalveTo.Recruitment.Core.Rest.Deserialization;
 using ZalveTo.Recruitment.Core.Rest.Extensions;
+using ZalveTo.Recruitment.Core.Rest.Serialization;
 
 namespace ZalveTo.Recruitment.Core.Rest
 {
@@ -39,7 +42,7 @@ namespace ZalveTo.Recruitment.Core.Rest
             {
                 try
                 {
-                    response.Content = JsonConvert.DeserializeObject<T>(response.RawContent);
+                    response.Content = await new JsonNetDeserializer().DeserializeAsync<T>(response.RawContent);
                 }
                 catch (Exception ex)
                 {
@@ -71,11 +74,15 @@ namespace ZalveTo.Recruitment.Core.Rest
                     message.Headers.Authorization = new AuthenticationHeaderValue("Bearer", _token);
                 if (request.Content != null)
                 {
-                    message.Content = new StringContent(JsonConvert.SerializeObject(request.Content), request.ContentEncoding, request.ContentMediaType);
+                    message.Content = new StringContent(await new JsonNetSerializer().SerializeAsync(request.Content), request.ContentEncoding, request.ContentMediaType);
                 }
 
                 response.HttpResponseMessage = await _httpClient.SendAsync(message);
                 response.RawContent = await response.HttpResponseMessage.Content.ReadAsStringAsync();
+            }
+            catch (HttpRequestException ex)
+            {
+                response.Exception = new WebException(ex.Message, ex, WebExceptionStatus.ConnectFailure, null);
             }
             catch (Exception ex)
             {

@@ -11,7 +11,7 @@ namespace ZalveTo.Recruitment.ViewModels.Application
         private string _videoSource;
         private bool _videoAutoPlay;
         private ICommand _dontPurchaseCommand;
-        private static string CompleteVideoUrl = @"https://videos.example/medias/complete";
+        private static string CompleteVideoUrl = Consts.VideoHostAddress + "/medias/complete";
         private ICommand _center2500Command;
         #endregion
         #region Public properties

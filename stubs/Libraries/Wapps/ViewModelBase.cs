@@ -39,7 +39,7 @@ namespace Wapps.Core
         public Dictionary<string, object> InputArgs
         {
             get => _inputArgs;
-            set => _inputArgs = value ?? new Dictionary<string, object>();
+            set { _inputArgs = value ?? new Dictionary<string, object>(); OnPropertyChanged(); }
         }
 
         public Action NavigateBackDelegate { get; set; }

@@ -1,6 +1,6 @@
 /*
- * The video player view: holds the source, plays it at once when AutoPlay is set, and reports its
- * State (Idle without a source, Prepared with one, Playing once it plays).
+ * The video player view: holds the source and whether it plays at once (AutoPlay). Its platform
+ * renderer plays the source and sets State from the player's events.
  */
 using Xamarin.Forms;
 
@@ -9,12 +9,10 @@ namespace ZalveTo.Recruitment.Forms.Common.Video
     public class VideoPlayer : View
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(
-            nameof(Source), typeof(VideoSource), typeof(VideoPlayer), null,
-            propertyChanged: (b, o, n) => ((VideoPlayer)b).OnSourceChanged());
+            nameof(Source), typeof(VideoSource), typeof(VideoPlayer), null);
 
         public static readonly BindableProperty AutoPlayProperty = BindableProperty.Create(
-            nameof(AutoPlay), typeof(bool), typeof(VideoPlayer), false,
-            propertyChanged: (b, o, n) => ((VideoPlayer)b).OnSourceChanged());
+            nameof(AutoPlay), typeof(bool), typeof(VideoPlayer), false);
 
         public static readonly BindableProperty StateProperty = BindableProperty.Create(
             nameof(State), typeof(PlayerState), typeof(VideoPlayer), PlayerState.Idle);
@@ -34,17 +32,7 @@ namespace ZalveTo.Recruitment.Forms.Common.Video
         public PlayerState State
         {
             get => (PlayerState)GetValue(StateProperty);
-            private set => SetValue(StateProperty, value);
-        }
-
-        void OnSourceChanged()
-        {
-            if (Source == null)
-                State = PlayerState.Idle;
-            else if (AutoPlay)
-                State = PlayerState.Playing;
-            else if (State != PlayerState.Playing)
-                State = PlayerState.Prepared;
+            set => SetValue(StateProperty, value);
         }
     }
 }
