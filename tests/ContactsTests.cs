@@ -105,10 +105,12 @@ namespace QUABETO.Recruitment.Tests
     [Collection("App")]
     public class ContactsTests
     {
+        readonly AppFixture _app;
         readonly CrmHost _host;
 
         public ContactsTests(AppFixture app)
         {
+            _app = app;
             _host = new CrmHost(app);
         }
 
@@ -131,6 +133,17 @@ namespace QUABETO.Recruitment.Tests
             prospects.SelectedContactStatus = prospects.ContactStatuses.First(s => s.Id == "2");
             Assert.NotEmpty(prospects.FilteredContacts);
             Assert.All(prospects.FilteredContacts, c => Assert.Equal("2", c.ContactStatusID));
+        }
+
+        [Fact]
+        public void PullingTheListShowsAContactAddedOnTheServerSince()
+        {
+            _app.Run(() => _app.App.MainPage = new ZalveTo.Recruitment.Forms.TabMenuPage());
+            _app.Phone("tab Contacts");
+            Assert.DoesNotContain("Pulled Tester", _app.Phone("row ContactTypesList 0"));
+            _host.NewContact(ContactType.Prospect, "Pulled");
+
+            Assert.Contains("Pulled Tester", _app.Phone("pull ContactsList"));
         }
 
         [Fact]

@@ -51,8 +51,8 @@ namespace QUABETO.Recruitment.Tests
         {
             var vm = new HomeViewModel();
 
-            Assert.Equal(new[] { "Recruiting", "Training", "Company News" }, vm.RecruitmentRoots.Select(r => r.MenuItem));
-            Assert.Equal(new[] { "Welcome", "The Opportunity", "Membership Benefits", "About Us" }, vm.RecruitmentRoots[0].Items.Select(i => i.MenuItem));
+            Assert.Equal(new[] { "Recruiting", "Training", "Company News", "About Us" }, vm.RecruitmentRoots.Select(r => r.MenuItem));
+            Assert.Equal(new[] { "Welcome", "The Opportunity", "Membership Benefits" }, vm.RecruitmentRoots[0].Items.Select(i => i.MenuItem));
             var quotes = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")))["Quotes"];
             var expected = quotes[DateTime.Today.DayOfYear % quotes.Count()];
             var quote = IOC.Get<IQuoteService>().TodaysQuote;
@@ -70,7 +70,7 @@ namespace QUABETO.Recruitment.Tests
             var vm = Open(Menu("Recruiting"));
 
             Assert.Equal("Recruiting", vm.Title);
-            Assert.Equal(new[] { "Welcome", "The Opportunity", "Membership Benefits", "About Us" }, vm.MenuRows.Select(r => r.Title));
+            Assert.Equal(new[] { "Welcome", "The Opportunity", "Membership Benefits" }, vm.MenuRows.Select(r => r.Title));
             Assert.True(vm.MenuRows[0].IsVideo);
             Assert.True(vm.MenuRows[1].IsRoot);
 

@@ -1,7 +1,7 @@
 /*
  * Issue 4's jobs: settings with version and feedback, FAQs, notification settings, the change log,
- * logging out and the point count; then the rule the settings rest on (new settings are added,
- * stored ones updated).
+ * logging out, the version check on resume and the point count; then the rule the settings rest on
+ * (new settings are added, stored ones updated).
  */
 using System;
 using System.Collections.Generic;
@@ -122,6 +122,27 @@ namespace QUABETO.Recruitment.Tests
             _app.Run(() => login.OnViewAppearing());
             Assert.True(login.NeedLogin);
             Assert.Equal(0, loggedIn);
+        }
+
+        [Fact]
+        public void OnResumeAVersionBelowTheServersMinimumAsksToUpgradeLogsOutAndOpensTheStore()
+        {
+            _app.Run(() => _app.App.MainPage = new TabMenuPage());
+            _app.Phone("sleep");
+            Assert.DoesNotContain("alert:", _app.Phone("resume"));
+
+            Environment.SetEnvironmentVariable("PHONE_APP_VERSION", "0.9");
+            try
+            {
+                _app.Phone("sleep");
+                Assert.Contains("alert: " + GlobalService.SiteConfigs.UpgradeVersionMessage, _app.Phone("resume"));
+                Assert.Contains("[Opened https://play.google.com/store/apps/details?id=com.example.mobile]", _app.Phone("answer OK"));
+                Assert.False(AuthenticationService.IsLoggedIn);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_APP_VERSION", null);
+            }
         }
 
         [Fact]

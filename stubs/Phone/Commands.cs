@@ -1,4 +1,4 @@
-// Stands in for the user's finger: the typed commands (type, enter, tap, row, pick, segment, date, slide, draw, answer, back, tab, push, wait, show, quit).
+// Stands in for the user's finger: the typed commands (type, enter, tap, row, pull, pick, segment, date, slide, draw, answer, back, tab, sleep, resume, push, wait, show, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,6 +73,12 @@ namespace Stubs.Phone
                 case "row":
                     RowCommand(line);
                     break;
+                case "pull":
+                    var list = (ListView)Find(Word(ref line), i => i.Kind == "list", "list").Element;
+                    if (!list.IsPullToRefreshEnabled)
+                        throw new CommandException("the list does not refresh by pulling");
+                    ((IListViewController)list).SendRefreshing();
+                    break;
                 case "pick":
                     Pick(Find(Word(ref line), i => i.Element is Picker, "picker"), Unquote(line));
                     break;
@@ -103,6 +109,12 @@ namespace Stubs.Phone
                 case "tab":
                     Tab(Unquote(line));
                     break;
+                case "sleep":
+                    Application.Current.SendSleep();
+                    break;
+                case "resume":
+                    Application.Current.SendResume();
+                    break;
                 case "wait":
                     if (!double.TryParse(line, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds))
                         throw new CommandException("wait <seconds>");
@@ -116,7 +128,7 @@ namespace Stubs.Phone
                     break;
                 default:
                     if (!Verbs.TryGetValue(verb, out var action))
-                        throw new CommandException($"unknown command \"{verb}\" (type, enter, tap, row, pick, segment, date, slide, draw, answer, back, tab, push, wait, show, quit)");
+                        throw new CommandException($"unknown command \"{verb}\" (type, enter, tap, row, pull, pick, segment, date, slide, draw, answer, back, tab, sleep, resume, push, wait, show, quit)");
                     action(line);
                     break;
             }

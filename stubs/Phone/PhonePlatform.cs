@@ -132,6 +132,9 @@ namespace Stubs.Phone
                 Enable(page);
                 if (!old.Contains(page))
                 {
+                    // Android builds a page's toolbar again when the page appears, which drops the badges drawn on its items.
+                    foreach (var tool in page.ToolbarItems)
+                        Screen.Badges.Remove(tool);
                     page.SendAppearing();
                     changed = true;
                 }

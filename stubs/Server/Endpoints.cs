@@ -1,4 +1,4 @@
-// Stands in for the app's back end: token, customer, essentials, terms, FAQs, points, settings, videos and pages.
+// Stands in for the app's back end: token, customer, essentials, terms, FAQs, points, settings and videos.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -138,24 +138,6 @@ namespace Stubs.Server
             {
                 if (!store.Medias.Any(m => m.Qualities.Any(q => $"{m.Id}-{q}.mp4" == name))) throw new ApiError(404, $"No file was found with the name {name}.");
                 return Results.File(Path.Combine(store.Folder, "sample.mp4"), "video/mp4", enableRangeProcessing: true);
-            });
-
-            app.MapGet("/pages/{name}", (HttpContext ctx, string name) =>
-                store.Pages.TryGetValue(name.ToLowerInvariant(), out var p) ? H.Html(ctx, p.Title, p.Body) : H.Html(ctx, "Not found", $"<p>No page is named {H.Enc(name)}.</p>", 404));
-            app.MapGet("/changelog/{version}", (HttpContext ctx, string version) =>
-            {
-                if (!Version.TryParse(version, out var v)) return H.Html(ctx, "Change log", $"<p>{H.Enc(version)} is not a version number.</p>", 400);
-                var entries = store.Changelog.Where(e => Version.Parse(e.Version) <= v).OrderByDescending(e => Version.Parse(e.Version)).ToList();
-                string body = entries.Count == 0 ? "<p>No changes up to this version.</p>"
-                    : string.Concat(entries.Select(e => $"<h2>{H.Enc(e.Version)} ({H.Enc(e.Date)})</h2><ul>{string.Concat(e.Changes.Select(c => "<li>" + H.Enc(c) + "</li>"))}</ul>"));
-                return H.Html(ctx, "Changes up to version " + v, body);
-            });
-            app.MapGet("/images/{name}", (string name) =>
-            {
-                if (!name.EndsWith(".svg", StringComparison.OrdinalIgnoreCase)) throw new ApiError(404, $"No image is named {name}.");
-                string label = H.Enc(name.Substring(0, name.Length - 4).Replace('-', ' '));
-                int hue = Math.Abs(name.Aggregate(17, (a, ch) => a * 31 + ch)) % 360;
-                return Results.Content($"<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"160\" height=\"90\"><rect width=\"160\" height=\"90\" fill=\"hsl({hue},50%,45%)\"/><text x=\"80\" y=\"50\" font-size=\"12\" fill=\"white\" text-anchor=\"middle\">{label}</text></svg>", "image/svg+xml");
             });
         }
 

@@ -191,31 +191,6 @@ namespace Stubs.Server
                     return H.Json(ctx, new { Message = $"The campaign {c.CampaignName} was deleted." });
                 }
             });
-
-            // the page a campaign's recipient opens; a video link records it as watched and plays it
-            app.MapGet("/c/{id:int}", (HttpContext ctx, int id) =>
-            {
-                lock (store)
-                {
-                    var c = store.Campaigns.FirstOrDefault(x => x.CampaignId == id);
-                    if (c == null) return H.Html(ctx, "Not found", $"<p>No campaign has the id {id}.</p>", 404);
-                    var videos = c.CampaignVideos.OrderBy(v => v.SortOrder).Select(v =>
-                        $"<li><a href=\"/c/{id}/v/{v.VideoId}\">{H.Enc(v.Title)}</a> ({(int)(v.TimeWatched * 100)}% watched)<br/>{H.Enc(v.Description)}</li>");
-                    return H.Html(ctx, c.CampaignName, $"<p>From {H.Enc(c.FromName)}</p><ol>{string.Concat(videos)}</ol>"
-                        + (c.SavingsGuide ? "<p><a href=\"/pages/savings-guide\">Savings guide</a></p>" : ""));
-                }
-            });
-            app.MapGet("/c/{id:int}/v/{videoId:int}", (HttpContext ctx, int id, int videoId) =>
-            {
-                lock (store)
-                {
-                    var v = store.Campaigns.FirstOrDefault(x => x.CampaignId == id)?.CampaignVideos.FirstOrDefault(x => x.VideoId == videoId);
-                    var media = store.Medias.FirstOrDefault(m => m.Id == store.Videos.FirstOrDefault(x => x.VideoId == videoId)?.MediaId);
-                    if (v == null || media == null) return H.Html(ctx, "Not found", "<p>No such video in this campaign.</p>", 404);
-                    v.TimeWatched = 1;
-                    return Results.Redirect($"/api/wistia/files/{media.Id}-{media.Qualities.Last()}.mp4");
-                }
-            });
         }
 
         static Contact ReadContact(JObject body)

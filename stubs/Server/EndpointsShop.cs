@@ -67,15 +67,6 @@ namespace Stubs.Server
             app.MapGet("/api/ProductCategories/{id:int}", (HttpContext ctx, int id) => H.Json(ctx, CategoryOf(store, id).SubCategories));
             app.MapGet("/api/Products/{categoryId:int}", (HttpContext ctx, int categoryId) => H.Json(ctx, CategoryOf(store, categoryId).Products));
 
-            // a product's sheet, the page its PDFURL names
-            app.MapGet("/sheets/{id}", (HttpContext ctx, string id) =>
-            {
-                var p = store.AllProducts().FirstOrDefault(x => x.Id == id);
-                return p == null ? H.Html(ctx, "Not found", $"<p>No product has the id {H.Enc(id)}.</p>", 404)
-                    : H.Html(ctx, p.Name, $"{p.Description}<table><tr><td>Item</td><td>{H.Enc(p.Sku)}</td></tr><tr><td>Price</td><td>{H.Money(p.Price)}</td></tr>"
-                        + $"<tr><td>Autoship price</td><td>{H.Money(p.AutoShipPrice)}</td></tr><tr><td>Weight</td><td>{p.Weight} lb</td></tr><tr><td>PPV</td><td>{p.Ppv}</td></tr></table>");
-            });
-
             app.MapPost("/api/Cart/ShippingAndTax", async (HttpContext ctx) =>
             {
                 var body = await H.BodyObject(ctx);

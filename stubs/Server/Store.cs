@@ -191,19 +191,6 @@ namespace Stubs.Server
         public List<Product> Products { get; set; } = new List<Product>();
     }
 
-    public class Page
-    {
-        public string Title { get; set; }
-        public string Body { get; set; }
-    }
-
-    public class ChangeLogEntry
-    {
-        public string Version { get; set; }
-        public string Date { get; set; }
-        public List<string> Changes { get; set; } = new List<string>();
-    }
-
     public class Media
     {
         public string Id { get; set; }
@@ -240,8 +227,6 @@ namespace Stubs.Server
         public List<Campaign> Campaigns { get; set; }
         public List<Category> Categories { get; set; }
         public ShippingRule Shipping { get; set; }
-        public Dictionary<string, Page> Pages { get; set; }
-        public List<ChangeLogEntry> Changelog { get; set; }
         public List<AppSetting> DefaultSettings { get; set; }
 
         [JsonIgnore] public string Folder { get; private set; }
@@ -334,10 +319,6 @@ namespace Stubs.Server
 
         public static IResult Json(HttpContext c, object o, int status = 200) =>
             Results.Content(JsonConvert.SerializeObject(o, Settings).Replace("{server}", Base(c)), "application/json; charset=utf-8", null, status);
-
-        public static IResult Html(HttpContext c, string title, string body, int status = 200) =>
-            Results.Content(("<html><head><meta charset=\"utf-8\"/><title>" + Enc(title) + "</title></head><body><h1>" + Enc(title) + "</h1>" + body + "</body></html>").Replace("{server}", Base(c)),
-                "text/html; charset=utf-8", null, status);
 
         public static string Enc(string s) => System.Net.WebUtility.HtmlEncode(s ?? "");
 

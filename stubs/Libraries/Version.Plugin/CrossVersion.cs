@@ -1,4 +1,5 @@
-// Stands in for Version.Plugin: the running app's version, read from the entry assembly.
+// Stands in for Version.Plugin: the running app's version, the phone's setting PHONE_APP_VERSION, else read from the entry assembly.
+using System;
 using System.Reflection;
 
 namespace Version.Plugin
@@ -15,6 +16,6 @@ namespace Version.Plugin
 
     public class VersionImplementation : IVersion
     {
-        public string Version => Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "1.0.0.0";
+        public string Version => Environment.GetEnvironmentVariable("PHONE_APP_VERSION") ?? Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "1.0.0.0";
     }
 }
