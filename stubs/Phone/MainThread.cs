@@ -182,15 +182,18 @@ namespace Stubs.Phone
 
         // Drains the main thread until the phone is idle (or max has passed); layout runs the
         // platform's own pass (appearing pages, renderers) and answers true when it changed something.
+        // The pass comes first, as a device shows the page that the last action brought up before
+        // it runs later work (an answer from the network, say).
         public static bool RunUntilIdle(TimeSpan max, Func<bool> layout)
         {
             var end = DateTime.UtcNow + max;
             int quiet = 0;
             while (DateTime.UtcNow < end)
             {
-                bool ran = RunPending();
+                bool ran = false;
                 using (Enter())
-                    try { ran |= layout(); } catch (Exception e) { Fail(e); }
+                    try { ran = layout(); } catch (Exception e) { Fail(e); }
+                ran |= RunPending();
                 if (ran || Busy)
                 {
                     quiet = 0;
