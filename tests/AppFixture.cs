@@ -68,6 +68,17 @@ namespace QUABETO.Recruitment.Tests
         }
 
         /// <summary>
+        /// Types the commands in turn and returns the last screen.
+        /// </summary>
+        public string Phone(params string[] commands)
+        {
+            string screen = null;
+            foreach (var command in commands)
+                screen = Phone(command);
+            return screen;
+        }
+
+        /// <summary>
         /// Waits, inside work run on the main thread, until the condition holds (10 s at most).
         /// </summary>
         public static async Task Until(Func<bool> condition)

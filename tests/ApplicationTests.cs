@@ -1,22 +1,21 @@
 /*
- * The Application tab: the membership application's jobs through its view models (and, for the
- * hidden-step rule, its page) against stubs/Server, then the validation rules its steps rest on.
+ * The Application tab: the membership application's jobs typed on the phone on ApplicationPage (its
+ * steps, the terms and signature pages, CompletePage) against stubs/Server, then the validation
+ * rules its steps rest on.
  */
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
-using System.Threading.Tasks;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Newtonsoft.Json.Linq;
-using QUABETO.Recruitment.Core.ViewModels.Application;
-using Xamarin.Forms;
 using Xunit;
-using ZalveTo;
 using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Domain;
 using ZalveTo.Recruitment.Forms;
 using ZalveTo.Recruitment.ViewModels;
-using ZalveTo.Recruitment.ViewModels.Application;
 
 namespace QUABETO.Recruitment.Tests
 {
@@ -30,90 +29,67 @@ namespace QUABETO.Recruitment.Tests
             _app = app;
         }
 
-        // The steps in ApplicationPage's order; hidden steps are marked the way the wizard marks them.
-        class Wizard
+        // The Application tab of the menu shown after logging in, on its first step.
+        void Open()
         {
-            public ApplicationViewModel Host = new ApplicationViewModel();
-            public PersonalViewModel Personal = new PersonalViewModel();
-            public PlanViewModel Plan = new PlanViewModel();
-            public FinancingTermsViewModel Terms = new FinancingTermsViewModel();
-            public FinancingApplicationViewModel Credit = new FinancingApplicationViewModel();
-            public UplineViewModel Upline = new UplineViewModel();
-            public PaymentViewModel Payment = new PaymentViewModel();
-            public TNAllAccessPaymentViewModel AllAccess = new TNAllAccessPaymentViewModel();
+            _app.LogIn();
+            _app.Run(() => _app.App.MainPage = new TabMenuPage());
+            _app.Phone("tab Application");
+        }
 
-            public Wizard(bool financing, bool allAccess)
+        void Personal(string first) => _app.Phone($"type \"First Name\" \"{first}\"", "type \"Last Name\" Sample", "type SSN 123456789",
+            "type Address \"1 Main St\"", "type City Davie", "pick State Florida", "type \"Zip Code\" 33180", "type \"Home Phone\" 5555550100",
+            "type Email alex@example.com", "type \"Confirm Email\" alex@example.com", "date \"Date of Birth\" 1990-01-01");
+
+        // Premium, paid in full or financed, as an IMD, with or without All Access.
+        string Plan(string payment, string allAccess) => _app.Phone("tap Plan", $"segment \"How would you like to pay\" {payment}",
+            "segment \"be an IMD\" Yes", $"segment \"All Access\" {allAccess}");
+
+        void Upline() => _app.Phone("tap Upline", "type \"Host Name\" \"Jamie Host\"", "type \"Host SSN\" 222222222",
+            "type \"Placement Name\" \"Lee Placement\"", "type \"Placement SSN\" 333333333");
+
+        // Accepts the terms page on the screen; returns the screen after it.
+        string Accept() => _app.Phone("tap SwAccept", "tap Accept");
+
+        void Card(string number, string name) => _app.Phone($"type \"Account Number\" {number}", $"type \"Name as it appears\" \"{name}\"",
+            "pick \"Exp. Month\" 12", $"pick \"Exp. Year\" {DateTime.Today.Year + 2}");
+
+        // Done asks for the applicant's signature first; signed, the application goes and CompletePage shows the answer.
+        string Sign()
+        {
+            Assert.Contains("== SignaturePage", _app.Phone("tap Done"));
+            string screen;
+            using (new SlowNetwork())
+                screen = _app.Phone("draw", "tap Done");
+            Assert.Contains("== CompletePage", screen);
+            return Regex.Match(screen, "LblMessage: (.*)").Groups[1].Value;
+        }
+
+        // Holds each HTTP answer back a little, as a phone's network does: in-process, the server can
+        // answer the application before the signature page has closed, and ApplicationPage, which
+        // listens for the answer only while it shows, misses it (no CompletePage).
+        sealed class SlowNetwork : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
+        {
+            readonly List<IDisposable> _subscriptions = new List<IDisposable>();
+
+            public SlowNetwork() => _subscriptions.Add(DiagnosticListener.AllListeners.Subscribe(this));
+
+            public void OnNext(DiagnosticListener listener)
             {
-                Host.Children.AddRange(new BaseViewModel[] { Personal, Plan, Terms, Credit, Upline, Payment, AllAccess });
-                Terms.IsStepVisible = Credit.IsStepVisible = financing;
-                AllAccess.IsStepVisible = allAccess;
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    lock (_subscriptions) _subscriptions.Add(listener.Subscribe(this, (name, a, b) => name == "System.Net.Http.Response"));
             }
 
-            public void FillPersonal(string first)
+            public void OnNext(KeyValuePair<string, object> e) => Thread.Sleep(300);
+
+            public void OnCompleted() { }
+
+            public void OnError(Exception error) { }
+
+            public void Dispose()
             {
-                var p = Personal;
-                p.FirstName.Value = first; p.LastName.Value = "Sample"; p.SSN.Value = "123456789";
-                p.Address.Value = "1 Main St"; p.City.Value = "Davie"; p.State.Value = "Florida"; p.ZipCode.Value = "33180";
-                p.HomePhone.Value = "5555550100"; p.Email.Value = p.EmailVerify.Value = "alex@example.com";
-                Personal.DateOfBirth.Value = DateTime.Today.AddYears(-30);
+                lock (_subscriptions) _subscriptions.ForEach(s => s.Dispose());
             }
-
-            // Fills Personal, Plan and Upline and closes them as the page does (validate, then save).
-            public void FillFirstSteps(string first, int payment, int allAccess)
-            {
-                FillPersonal(first);
-                Close(Personal);
-                Plan.MemberShipType.Value = 0;
-                Plan.PaymentMethod.Value = payment;
-                Plan.BeIMD.Value = 1;
-                Plan.TNAllAccess.Value = allAccess;
-                Close(Plan);
-                Upline.HostName.Value = "Jamie Host";
-                Upline.HostSSN.Value = "222-22-2222";
-                Upline.PlacementName.Value = "Lee Placement";
-                Upline.PlacementSSN.Value = "333-33-3333";
-                Close(Upline);
-            }
-        }
-
-        static void Close(IWizardStep step)
-        {
-            Assert.True(step.ValidateAndShowErrors(), string.Join("; ", step.Form?.Validate().Select(r => r.Message) ?? new string[0]));
-            step.Save();
-        }
-
-        static void FillCard(PaymentBaseViewModel payment, string number, string name)
-        {
-            payment.CCAccountNumber.Value = number;
-            payment.CCName.Value = name;
-            payment.CCExpDateMonth.Value = "12";
-            payment.CCExpDateYear.Value = (DateTime.Today.Year + 2).ToString();
-        }
-
-        static async Task<string> Terms(PaymentMode mode)
-        {
-            var vm = new TermsAndConditionsViewModel { PaymentMode = mode };
-            vm.OnViewAppearing();
-            await AppFixture.Until(() => vm.Terms != "");
-            return vm.Terms;
-        }
-
-        // Done without a signature asks for one; with it the application goes and Finished carries the answer.
-        static async Task<string> Send(Wizard w)
-        {
-            var codes = new List<string>();
-            w.Host.ResultsHandler = results => codes.AddRange(results.Select(r => r.Code + " " + r.Message));
-            string message = null;
-            w.Host.Finished += (m, ssn, method) => message = m;
-            w.Host.SaveCommand.Execute(null);
-            Assert.StartsWith(ApplicationViewModel.SignatureMissingError + " ", codes.Single());
-            codes.Clear();
-            w.Host.SignatureImage = new byte[] { 1, 2, 3 };
-            w.Host.SaveCommand.Execute(null);
-            await AppFixture.Until(() => message != null || codes.Count > 0);
-            Assert.Empty(codes);
-            Assert.StartsWith("Thank you", message);
-            return message;
         }
 
         JObject LastApplication()
@@ -131,58 +107,48 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void PayInFullByCard()
         {
-            _app.LogIn();
-            var message = _app.Run(async () =>
-            {
-                var w = new Wizard(false, false);
-                w.FillPersonal("");
-                Assert.False(w.Personal.ValidateAndShowErrors());
-                Assert.Equal("First Name is required", w.Personal.FirstName.ValidationResult.Message);
-                w.FillFirstSteps("Alex", 0, 0);
+            Open();
+            Personal("");
+            Assert.Contains("First Name *\nentry: \"\"\nlabel #LblError: is required", _app.Phone("tap Plan"));
+            _app.Phone("type \"First Name\" Alex");
+            Plan("\"Pay in full\"", "No");
+            Upline();
 
-                Assert.Contains("Premium Membership Agreement", await Terms(PaymentMode.PayInFull));
-                w.Payment.OnViewAppearing();
-                Assert.Equal("Alex Sample", w.Payment.CCName.Value);
-                Assert.Equal(299.00 + 39.95, w.Payment.Total, 2);
-                FillCard(w.Payment, "4111111111111", "Alex Sample");
-                Close(w.Payment);
-                return await Send(w);
-            });
+            Assert.Contains("Premium Membership Agreement", _app.Phone("tap Payment"));
+            var payment = Accept();
+            Assert.Contains("Name as it appears on card\nentry: \"Alex Sample\"", payment);
+            Assert.Contains("Total: $338.95", payment);
+            Card("4111111111111", "Alex Sample");
+            var message = Sign();
+            // Close leaves a blank application.
+            Assert.Contains("First Name *\nentry: \"\"", _app.Phone("tap Close"));
+            Assert.Equal("", ApplicationService.CurrentApplication.FirstName);
 
             var app = LastApplication();
             Assert.Equal(message, "Thank you Alex Sample, application #" + app["applicationId"] + " received: IMD registration, Premium membership paid in full. Charged today: $338.95.");
             Assert.Equal(1, (int)Payment(app, "MEMBERSHIP_21")["creditCard"]["creditCardTypeID"]);
-            Assert.Equal("", ApplicationService.CurrentApplication.FirstName);
         }
 
         [Fact]
         public void PayByAch()
         {
-            _app.LogIn();
-            Wizard w = null;
-            _app.Run(async () =>
-            {
-                w = new Wizard(false, false);
-                w.FillFirstSteps("Achim", 0, 0);
-                await AppFixture.Until(() => w.Payment.Terms != "");
-                Assert.Contains("ACH Authorization", w.Payment.Terms);
-                w.Payment.OnViewAppearing();
-                w.Payment.PaymentSelected = 1;
-                w.Payment.IsAchTermsAccepted = ApplicationService.CurrentApplication.IsAchTermsAccepted = true;
-                w.Payment.ACHName.Value = "Achim Sample";
-                w.Payment.ACHRoutingNumber.Value = "125108366";
-                w.Payment.ACHAccountNumber.Value = "12345678";
-                w.Payment.UploadCheckButtonCommand.Execute(null);
-            });
+            Open();
+            Personal("Achim");
+            Plan("\"Pay in full\"", "No");
+            Upline();
+            _app.Phone("tap Payment");
+            Accept();
+            Assert.Contains("ACH Authorization", _app.Phone("segment SegPayment ACH"));
+            _app.Phone("tap \"I agree to the ACH terms\"", "type \"Checking Account Name\" \"Achim Sample\"",
+                "type \"Checking Routing Number\" 125108366", "type \"Checking Account Number\" 12345678");
             // The phone asks once for the camera.
-            if (_app.Phone("show").Contains("access your camera"))
+            if (_app.Phone("tap \"Take photo of check\"").Contains("access your camera"))
                 _app.Phone("answer Allow");
-            _app.Run(async () =>
-            {
-                await AppFixture.Until(() => w.Payment.CheckImage != null);
-                Close(w.Payment);
-                await Send(w);
-            });
+            Assert.Contains("Check photo: ", _app.Phone("show"));
+            Sign();
+            // Center 2500 shops for the new member: the catalogue opens with the cart made theirs.
+            Assert.Contains("== ProductsMenuPage", _app.Phone("tap \"Center 2500\""));
+            Assert.Equal("123-45-6789", CartService.Current.Owner);
 
             var ach = Payment(LastApplication(), "MEMBERSHIP_21")["ach"];
             Assert.False(string.IsNullOrEmpty((string)ach["imageOfCheckEnc"]));
@@ -192,35 +158,30 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void Financing()
         {
-            _app.LogIn();
-            string terms = null;
-            var message = _app.Run(async () =>
-            {
-                var w = new Wizard(true, false);
-                w.FillFirstSteps("Fina", 1, 0);
-                await w.Terms.GetFinancingTerms();
-                Assert.False(w.Terms.ValidateAndShowErrors());
-                w.Terms.SelectItem(w.Terms.FinancingTerms.First(t => t.Months == 24));
-                Close(w.Terms);
+            Open();
+            Personal("Fina");
+            Plan("Financing", "No");
+            Assert.Contains("24 months at 12.9% APR", _app.Phone("tap \"Financing Terms\""));
+            // A term must be chosen before the credit application opens.
+            Assert.DoesNotContain("Current living status", _app.Phone("tap \"Credit Application\""));
+            _app.Phone("row 1", "tap \"Credit Application\"", "pick \"Current living status\" Rent",
+                "type \"Number of years at current residence\" 2", "type \"Number of months at current residence\" 6",
+                "type Drivers D1234567", "pick State Florida", "type \"Employer name\" \"Sample Employer\"",
+                "type \"Employer address\" \"2 Work Ave\"", "type \"Employer city\" Miami", "pick \"Employer state\" Florida",
+                "type \"Employer Zip Code\" 33101", "type \"Number of years employed\" 5", "type \"Number of months employed\" 1",
+                "type \"Business Phone\" 5555550199", "type Occupation Sales", "type Salary 30000", "pick \"Salary per\" Year",
+                "pick \"Best time\" P.M.", "pick \"Best place\" Home");
+            Upline();
 
-                var c = w.Credit;
-                c.LivingStatus.Value = "Rent"; c.NumberOfYears.Value = "2"; c.NumberOfMonths.Value = "6";
-                c.DriversLicence.Value = "D1234567"; c.State.Value = "Florida"; c.EmployerName.Value = "Sample Employer";
-                c.EmployerAddress.Value = "2 Work Ave"; c.EmployerCity.Value = "Miami"; c.EmployerState.Value = "Florida";
-                c.EmployerZipCode.Value = "33101"; c.NumberOfYearsEmployed.Value = "5"; c.NumberOfMonthsEmployed.Value = "1";
-                c.BusinessPhone.Value = "5555550199"; c.Occupation.Value = "Sales"; c.Salary.Value = "30000";
-                c.SalaryPer.Value = "Year"; c.BestTimeReached.Value = "P.M."; c.BestPlaceReached.Value = "Home";
-                Close(w.Credit);
-
-                terms = await Terms(PaymentMode.Financing);
-                w.Payment.OnViewAppearing();
-                FillCard(w.Payment, "4111111111111", "Fina Sample");
-                Close(w.Payment);
-                return await Send(w);
-            });
-
+            _app.Phone("tap Payment");
+            var terms = Accept();
             Assert.Contains("Financing terms for Fina Sample", terms);
             Assert.Contains("over 24 months", terms);
+            Accept();
+            Card("4111111111111", "Fina Sample");
+            var message = Sign();
+            _app.Phone("tap Close");
+
             var app = LastApplication();
             Assert.Equal("30000", (string)app["caricoApplication"]["salary"]);
             Assert.Equal(2, (int)Payment(app, "MEMBERSHIP_21")["financingTermID"]);
@@ -228,66 +189,48 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
-        public void AllAccessSameOrDifferentPayment(int useSamePayment)
+        [InlineData("Same payment", "1111")]
+        [InlineData("Different payment", "0004")]
+        public void AllAccessSameOrDifferentPayment(string payment, string lastFour)
         {
-            _app.LogIn();
-            _app.Run(async () =>
+            Open();
+            Personal("Alma");
+            Plan("\"Pay in full\"", "Yes");
+            Upline();
+            _app.Phone("tap Payment");
+            Accept();
+            Card("4111111111111", "Alma Sample");
+            _app.Phone("tap \"All Access Payment\"", $"segment SegUseSamePayment \"{payment}\"");
+            // A different payment needs its own card.
+            if (payment == "Different payment")
             {
-                var w = new Wizard(false, true);
-                w.FillFirstSteps("Alma", 0, 1);
-                w.Payment.OnViewAppearing();
-                FillCard(w.Payment, "4111111111111", "Alma Sample");
-                Close(w.Payment);
-                w.AllAccess.UseSamePayment = useSamePayment;
-                Assert.Equal(useSamePayment == 0, w.AllAccess.ValidateAndShowErrors());
-                FillCard(w.AllAccess, "5500000000000004", "Alma Sample");
-                Close(w.AllAccess);
-                await Send(w);
-            });
+                Assert.Contains("alert \"Error\": Account Number", _app.Phone("tap Done"));
+                _app.Phone("answer Ok");
+            }
+            Card("5500000000000004", "Alma Sample");
+            Sign();
+            _app.Phone("tap Close");
 
             var app = LastApplication();
             Assert.Equal(1, (int)app["person"]["tnallAccess"]);
-            var card = Payment(app, "TNALLACCESS_MONTHLY")["creditCard"];
-            Assert.Equal(useSamePayment == 0 ? "1111" : "0004", (string)card["lastFour"]);
+            Assert.Equal(lastFour, (string)Payment(app, "TNALLACCESS_MONTHLY")["creditCard"]["lastFour"]);
         }
 
-        [Fact]
-        public void ShopForTheNewMember()
-        {
-            Type navigated = null;
-            _app.Run(() =>
-            {
-                var vm = new CompleteViewModel { Owner = "123-45-6789" };
-                vm.NavigationHandler = (type, args, modal) => navigated = type;
-                vm.Center2500Command.Execute(null);
-            });
-            Assert.Equal("123-45-6789", CartService.Current.Owner);
-            Assert.Equal(typeof(ProductsMenuViewModel), navigated);
-        }
-
-        // A hidden step is hidden for the page and its view model alike, so it is neither opened nor sent.
+        // A step is shown only for its choice in Plan; hidden, it is skipped when the next step opens.
         [Fact]
         public void HiddenStepsAreSkipped()
         {
-            _app.LogIn();
-            _app.Run(() =>
-            {
-                var page = (ApplicationPage)Wapps.Forms.ViewsManager.CreateView<ApplicationViewModel>();
-                var wizard = page.FindByName<WizardView>("Wizard");
-                bool[] Visible() => page.ViewModel.Children.Select(c => ((IWizardStep)c).IsStepVisible).ToArray();
+            Open();
+            Personal("Hilda");
+            var steps = new[] { "button: Financing Terms", "button: Credit Application", "button: All Access Payment" };
 
-                Assert.Equal(new[] { true, true, false, false, true, true, false }, Visible());
-                Assert.False(wizard.OpenStep(2, false));
-                page.SetFinancingOptionsVisible(true);
-                page.SetTNAllAccessVisible(true);
-                Assert.Equal(new[] { true, true, true, true, true, true, true }, Visible());
-                Assert.True(wizard.OpenStep(2, false));
-                Assert.True(wizard.Steps[2].ContentView.IsVisible);
-                Assert.False(wizard.Steps[0].ContentView.IsVisible);
-                return Task.CompletedTask;
-            });
+            var plan = Plan("\"Pay in full\"", "No");
+            Assert.All(steps, step => Assert.DoesNotContain(step, plan));
+            plan = _app.Phone("segment \"How would you like to pay\" Financing", "segment \"All Access\" Yes");
+            Assert.All(steps, step => Assert.Contains(step, plan));
+            plan = _app.Phone("segment \"How would you like to pay\" \"Pay in full\"", "segment \"All Access\" No");
+            Assert.All(steps, step => Assert.DoesNotContain(step, plan));
+            Assert.Contains("Host Name", _app.Phone("tap Upline"));
         }
 
         [Fact]

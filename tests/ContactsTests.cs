@@ -1,7 +1,7 @@
 /*
- * The Contacts tab's jobs through its view models against stubs/Server: the lists, adding by hand,
- * editing and deleting, importing from the phone's address book, adding an IMD by number,
- * reaching a contact and notes; then the filtering and form rules they rest on.
+ * The Contacts tab's jobs through its view models against stubs/Server: the lists and their
+ * filtering, adding by hand, editing and deleting, importing from the phone's address book, adding
+ * an IMD by number, reaching a contact and notes; then the form rules they rest on.
  */
 using System;
 using System.Collections.Generic;
@@ -91,9 +91,9 @@ namespace QUABETO.Recruitment.Tests
             Assert.True(done());
         }
 
-        public Contact NewContact(ContactType type, string first, string phone = "205-555-0177")
+        public Contact NewContact(ContactType type, string first, string phone = "205-555-0177", string status = null)
         {
-            var contact = new Contact { FirstName = first, LastName = "Tester", Email = first.ToLower() + "@example.com", Phone = phone, ContactType = type };
+            var contact = new Contact { FirstName = first, LastName = "Tester", Email = first.ToLower() + "@example.com", Phone = phone, ContactType = type, ContactStatusID = status };
             return Call(() => IOC.Get<IContactService>().AddContact(contact)).Item1;
         }
 
@@ -118,6 +118,7 @@ namespace QUABETO.Recruitment.Tests
         public void ListsShowTheServersContactsOfEachTypeAndNarrowByNameAndStatus()
         {
             var imd = _host.NewContact(ContactType.Imd, "Imdlister");
+            var amy = _host.NewContact(ContactType.Prospect, "Amy", status: "2");
             var prospects = _host.Open<ContactsViewModel>(Args(("ContactType", ContactType.Prospect)));
             var imds = _host.Open<ContactsViewModel>(Args(("ContactType", ContactType.Imd)));
 
@@ -125,12 +126,17 @@ namespace QUABETO.Recruitment.Tests
             Assert.DoesNotContain(prospects.FilteredContacts, c => c.ContactId == imd.ContactId);
             Assert.Contains(imds.FilteredContacts, c => c.ContactId == imd.ContactId);
 
-            prospects.FilterCriteria = "LOP";
-            Assert.Equal(new[] { "Lopez" }, prospects.FilteredContacts.Select(c => c.LastName).Distinct());
+            // Any word of the filter, in either name.
+            prospects.FilterCriteria = "  LOP   amy nothing ";
+            Assert.Equal(new[] { 1, amy.ContactId }, prospects.FilteredContacts.Select(c => c.ContactId));
             prospects.FilterCriteria = "";
             prospects.SelectedContactStatus = prospects.ContactStatuses.First(s => s.Id == "2");
-            Assert.NotEmpty(prospects.FilteredContacts);
+            var names = prospects.FilteredContacts.Select(c => c.FirstName).ToList();
             Assert.All(prospects.FilteredContacts, c => Assert.Equal("2", c.ContactStatusID));
+            Assert.Equal(new[] { "Amy", "Maria" }, names.Intersect(new[] { "Amy", "Maria" }));
+            Assert.Equal(names.OrderBy(n => n), names);
+            prospects.SelectedContactStatus = prospects.ContactStatuses[0];
+            Assert.Equal(prospects.Contacts.Count, prospects.FilteredContacts.Count);
         }
 
         [Fact]
@@ -277,25 +283,6 @@ namespace QUABETO.Recruitment.Tests
             _host.Answer("Yes");
             details = _host.Open<ContactDetailsViewModel>(args);
             Assert.Equal(new[] { "Second note" }, details.ContactNotes.Select(n => n.Note));
-        }
-
-        [Fact]
-        public void FilteringMatchesAnyWordInEitherNameAndTheStatusFilterSortsByFirstName()
-        {
-            var list = _host.Open<ContactsViewModel>(Args(("ContactType", ContactType.Prospect)));
-            list.Contacts = new System.Collections.ObjectModel.ObservableCollection<Contact>
-            {
-                new Contact { FirstName = "Zed", LastName = "Moss", ContactStatusID = "1" },
-                new Contact { FirstName = "Amy", LastName = "Stone", ContactStatusID = "1" },
-                new Contact { FirstName = "Bo", LastName = "Zedd", ContactStatusID = "2" },
-            };
-            list.FilterCriteria = "  zed   nothing ";
-            Assert.Equal(new[] { "Zed", "Bo" }, list.FilteredContacts.Select(c => c.FirstName));
-            list.FilterCriteria = "";
-            list.SelectedContactStatus = list.ContactStatuses.First(s => s.Id == "1");
-            Assert.Equal(new[] { "Amy", "Zed" }, list.FilteredContacts.Select(c => c.FirstName));
-            list.SelectedContactStatus = list.ContactStatuses[0];
-            Assert.Equal(3, list.FilteredContacts.Count);
         }
 
         [Fact]

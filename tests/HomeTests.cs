@@ -121,39 +121,31 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void APushedAlertRaisesTheBadgeIsListedIsReadWhenViewedAndCanBeDeleted()
+        public void APushedAlertRaisesTheBadgeOpensTheAlertsScreenWhichMarksItReadAndDeleteRemovesIt()
         {
             _app.Run(() => { foreach (var a in AlertsManager.Shared.GetAlerts().ToList()) AlertsManager.Shared.DeleteAlert(a); });
-            var badge = IOC.Get<IBadgeCounter>();
-            var alert = new Alert { Id = "a1", Title = "Maria watched Welcome", Type = AlertType.Campaign, ContactId = 1, CampaignId = 1, Date = DateTime.Now };
-
-            _app.Run(() => AlertsManager.Shared.AddAlert(alert));
-            Assert.Equal(1, badge.Badge);
-            var vm = new AlertsViewModel();
-            Assert.Equal("Maria watched Welcome", vm.Alerts.Single().Title);
-            Assert.False(vm.Alerts.Single().Read);
-
-            _app.Run(() => vm.MarkVisibleAlertsAsRead(vm.Alerts.Select(a => a.Id).ToArray()));
-            Assert.Equal(0, badge.Badge);
-            Assert.True(vm.Alerts.Single().Read);
-
-            _app.Run(() => vm.RemoveAlert(vm.Alerts.Single()));
-            Assert.Empty(vm.Alerts);
-            Assert.Empty(AlertsManager.Shared.GetAlerts());
-        }
-
-        [Fact]
-        public void ThePushCommandOpensTheAlertsScreenWhichMarksItRead()
-        {
             _app.Run(() => _app.App.MainPage = new TabMenuPage());
-            var screen = _app.Phone("push {\"Title\":\"New training video\",\"SubTitle\":\"Building Your Team\",\"Type\":1}");
+            var badge = IOC.Get<IBadgeCounter>();
+            var raised = new List<int>();
+            Action<Alert> arrived = alert => raised.Add(badge.Badge);
+            AlertsManager.Shared.AlertArrived += arrived;
+            string screen;
+            try
+            {
+                screen = _app.Phone("push {\"Title\":\"New training video\",\"SubTitle\":\"Building Your Team\",\"Type\":1}");
+            }
+            finally
+            {
+                AlertsManager.Shared.AlertArrived -= arrived;
+            }
 
+            Assert.Equal(new[] { 1 }, raised);
             Assert.Contains("AlertsPage", screen);
             Assert.Contains("New training video | Building Your Team", screen);
-            Assert.Empty(AlertsManager.Shared.GetNonReadAlerts());
+            Assert.Contains("badge 0", screen);
             Assert.True(string.IsNullOrEmpty(_app.App.PendingAlertId));
-            _app.Phone("tap Delete");
-            Assert.DoesNotContain(AlertsManager.Shared.GetAlerts(), a => a.Title == "New training video");
+            Assert.DoesNotContain("New training video", _app.Phone("tap Delete"));
+            Assert.Empty(AlertsManager.Shared.GetAlerts());
             _app.Phone("back");
         }
 

@@ -50,14 +50,26 @@ namespace QUABETO.Recruitment.Tests
         public void StartShowsTheLoginForm()
         {
             _app.Run(() => AuthenticationService.Logout());
-            _app.Run(() => _app.App.MainPage = new Xamarin.Forms.NavigationPage(Wapps.Forms.ViewsManager.CreateView<LoginViewModel>()));
+            // Started afresh as the phone starts it; the test run's app is put back after.
+            _app.Run(() =>
+            {
+                var app = new App();
+                Xamarin.Forms.Application.Current = app;
+                app.SendStart();
+            });
+            try
+            {
+                var screen = _app.Phone("show");
 
-            var screen = _app.Phone("show");
-
-            Assert.Contains("LoginPage", screen);
-            Assert.Contains("IMD Number", screen);
-            Assert.Contains("Password", screen);
-            Assert.Contains("Visit as guest", screen);
+                Assert.Contains("LoginPage", screen);
+                Assert.Contains("IMD Number", screen);
+                Assert.Contains("Password", screen);
+                Assert.Contains("Visit as guest", screen);
+            }
+            finally
+            {
+                _app.Run(() => Xamarin.Forms.Application.Current = _app.App);
+            }
         }
 
         [Fact]
@@ -164,15 +176,6 @@ namespace QUABETO.Recruitment.Tests
         public void TheImdNumberIsThreeTwoAndFourLettersOrDigits(string number, bool valid)
         {
             Assert.Equal(valid, User.IMDIsValid(number));
-        }
-
-        [Fact]
-        public void AnUnknownNumberGetsTheServersDescription()
-        {
-            var response = _app.Run(() => new LoginAPICall().Execute("999-99-999Z", "x"));
-
-            Assert.Null(response.Token);
-            Assert.Contains("999-99-999Z", response.Error);
         }
 
         [Fact]

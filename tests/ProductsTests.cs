@@ -1,7 +1,7 @@
 /*
- * The Products tab: products login, browsing the catalogue, the cart and the checkout through their
- * view models and services against stubs/Server, then the cart's rules (quantities, totals, the
- * All Access split).
+ * The Products tab: products login, browsing the catalogue and the cart through their view models
+ * and services, and the checkout typed on the phone, against stubs/Server; then the cart's rules
+ * (quantities, totals, the All Access split).
  */
 using System;
 using System.Collections.Generic;
@@ -161,72 +161,35 @@ namespace QUABETO.Recruitment.Tests
             });
         }
 
+        // Typed on the phone: the customer's number, the products added from their pages, then the
+        // shopping cart page's steps.
         [Fact]
         public void Checkout()
         {
             var owner = "222-33-4444";
-            var (message, results) = _app.Run(async () =>
-            {
-                CartService.SetForOwner(owner);
-                CartService.SetForOwner("222-33-4445");
-                CartService.SetForOwner(owner);
-                var vitamin = Detail(await FindProduct("Nutrition", "Vitamins", "Daily Multivitamin"));
-                vitamin.AddToCartButtonCommand.Execute(null);
-                vitamin.AddToCartButtonCommand.Execute(null);
-                Detail(await FindProduct("Memberships", null, "All Access (monthly)")).AddToCartButtonCommand.Execute(null);
+            _app.Run(() => _app.App.MainPage = new TabMenuPage());
+            _app.Phone("tab Products", "type \"SSN or IMD\" 222334444", "tap \"Start Shopping\"", "tap Nutrition", "tap Vitamins",
+                "tap \"Daily Multivitamin\"", "tap \"Add to Cart\"", "tap \"Add to Cart\"", "back",
+                "tap Memberships", "tap \"All Access\"", "tap \"Add to Cart\"");
+            var steps = _app.Phone("tap cart.png");
+            Assert.Contains("button: Payment", steps);
+            Assert.Contains("button: All Access Payment", steps);
 
-                var host = new ShoppingCartViewModel();
-                Assert.True(host.ContainsCommonProducts && host.ContainsTNAAProduct);
-                var cart = new CartViewModel();
-                var delivery = new DeliveryViewModel();
-                var payment = new PaymentViewModel();
-                var allAccess = new PaymentTNAllAccessViewModel();
-                host.Children.AddRange(new BaseViewModel[] { cart, delivery, payment, allAccess });
-                host.OnViewAppearing();
-                await AppFixture.Until(() => !cart.IsBusy);
-                Assert.Equal(new[] { "Daily Multivitamin" }, payment.PaymentItems.Select(i => i.Item));
-                Assert.Equal(new[] { "All Access (monthly)" }, allAccess.PaymentItems.Select(i => i.Item));
+            Assert.Contains("First Name\nentry: \"\"\nlabel: is too short", _app.Phone("tap Delivery", "tap Payment"));
+            _app.Phone("type \"First Name\" Robin", "type \"Last Name\" Buyer", "type Address \"9 Ocean Dr\"", "type City Miami",
+                "pick State Florida", "type Zip 33139", "type Phone 3055550100", "type Email robin@example.com");
+            foreach (var step in new[] { "Payment", "\"All Access Payment\"" })
+                _app.Phone($"tap {step}", "type \"Account Number\" 4111111111111111", "type \"Name as it appears\" \"Robin Buyer\"",
+                    "pick \"Exp. Month\" 12", $"pick \"Exp. Year\" {DateTime.Today.Year + 2}");
+            Assert.Contains("Total: $19.95", _app.Phone("show"));   // All Access is paid apart
+            Assert.Contains("alert \"Error\": Address is required", _app.Phone("tap Done"));   // the billing part is still asked
+            _app.Phone("answer Ok", "tap Delivery", "segment \"Billing address same as shipping\" Yes");
+            var screen = _app.Phone("tap Done");
 
-                Assert.False(delivery.ValidateAndShowErrors());
-                Assert.Equal("First Name is too short", delivery.SHFirstName.ValidationResult.Message);
-                delivery.SHFirstName.Value = "Robin";
-                delivery.SHLastName.Value = "Buyer";
-                delivery.SHAddress.Value = "9 Ocean Dr";
-                delivery.SHCity.Value = "Miami";
-                delivery.SHState.Value = "Florida";
-                delivery.SHZip.Value = "33139";
-                delivery.SHPhone.Value = "3055550100";
-                delivery.SHEmail.Value = "robin@example.com";
-                Assert.False(delivery.ValidateAndShowErrors());   // the billing part is still asked
-                delivery.ShippingUseBillAddress = true;
-                delivery.ConfigureFormFields(false);
-                Assert.True(delivery.ValidateAndShowErrors());
-
-                foreach (var card in new PaymentBaseViewModel[] { payment, allAccess })
-                {
-                    card.CCAccountNumber.Value = "4111111111111111";
-                    card.CCName.Value = "Robin Buyer";
-                    card.CCExpDateMonth.Value = "12";
-                    card.CCExpDateYear.Value = (DateTime.Today.Year + 2).ToString();
-                }
-
-                var errors = new List<string>();
-                string sent = null;
-                host.ResultsHandler = r => errors.AddRange(r.Select(x => x.Message));
-                host.NavigationHandler = (type, args, modal) => { Assert.Equal(typeof(SHCompleteViewModel), type); sent = (string)args["message"]; };
-                host.SaveCommand.Execute(null);
-                await AppFixture.Until(() => sent != null || errors.Count > 0);
-                host.OnViewDisappearing();
-                return (sent, errors);
-            });
-
-            Assert.Empty(results);
             // 2 x 29.95 + 19.95, shipping 5.95 + 0.75 x 1 lb, Florida's 6% on the goods that ship
-            Assert.Matches($@"^Order #\d+ for {owner} received: 3 items, total \$90\.14$", message);
+            Assert.Contains("== SHCompletePage", screen);
+            Assert.Matches($@"\nlabel: Order #\d+ for {owner} received: 3 items, total \$90\.14\n", screen);
             Assert.Empty(CartService.GetItems());
-            var complete = new SHCompleteViewModel { InputArgs = new Dictionary<string, object> { ["message"] = message } };
-            complete.OnViewAppearing();
-            Assert.Equal(message, complete.Message);
 
             using (var http = new HttpClient())
             {
