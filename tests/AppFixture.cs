@@ -88,6 +88,24 @@ namespace QUABETO.Recruitment.Tests
             Assert.True(condition(), "timed out");
         }
 
+        /// <summary>
+        /// Starts the app again as the phone starts it (a new App, current and started) and checks
+        /// the screen it comes up with, errors included; the test run's app is current again after.
+        /// </summary>
+        public void Restart(Action<string> check)
+        {
+            lock (MainThread.Errors) MainThread.Errors.Clear();
+            Stubs.Phone.Program.Start();
+            try
+            {
+                check(Screen.Render());
+            }
+            finally
+            {
+                Run(() => Xamarin.Forms.Application.Current = App);
+            }
+        }
+
         public void LogIn()
         {
             Run(async () =>

@@ -5,11 +5,9 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using ZalveTo.Recruitment.Core;
@@ -58,38 +56,9 @@ namespace QUABETO.Recruitment.Tests
         string Sign()
         {
             Assert.Contains("== SignaturePage", _app.Phone("tap Done"));
-            string screen;
-            using (new SlowNetwork())
-                screen = _app.Phone("draw", "tap Done");
+            var screen = _app.Phone("draw", "tap Done");
             Assert.Contains("== CompletePage", screen);
             return Regex.Match(screen, "LblMessage: (.*)").Groups[1].Value;
-        }
-
-        // Holds each HTTP answer back a little, as a phone's network does: in-process, the server can
-        // answer the application before the signature page has closed, and ApplicationPage, which
-        // listens for the answer only while it shows, misses it (no CompletePage).
-        sealed class SlowNetwork : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
-        {
-            readonly List<IDisposable> _subscriptions = new List<IDisposable>();
-
-            public SlowNetwork() => _subscriptions.Add(DiagnosticListener.AllListeners.Subscribe(this));
-
-            public void OnNext(DiagnosticListener listener)
-            {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
-                    lock (_subscriptions) _subscriptions.Add(listener.Subscribe(this, (name, a, b) => name == "System.Net.Http.Response"));
-            }
-
-            public void OnNext(KeyValuePair<string, object> e) => Thread.Sleep(300);
-
-            public void OnCompleted() { }
-
-            public void OnError(Exception error) { }
-
-            public void Dispose()
-            {
-                lock (_subscriptions) _subscriptions.ForEach(s => s.Dispose());
-            }
         }
 
         JObject LastApplication()
@@ -118,8 +87,17 @@ namespace QUABETO.Recruitment.Tests
             var payment = Accept();
             Assert.Contains("Name as it appears on card\nentry: \"Alex Sample\"", payment);
             Assert.Contains("Total: $338.95", payment);
-            Card("4111111111111", "Alex Sample");
+            Card("4111111111111", "Someone Else");
+            Assert.Contains("alert: The credit card name must match with the applicants name", _app.Phone("tap Done"));
+            _app.Phone("answer Ok", "type \"Name as it appears\" \"Alex Sample\"");
             var message = Sign();
+            // The served video plays when its player is tapped.
+            var video = $"video: {_app.Url}/api/wistia/files/complete-540.mp4 [";
+            Assert.Contains(video + "Idle]", _app.Phone("show"));
+            var screen = _app.Phone("tap complete-540.mp4");
+            for (int i = 0; i < 20 && !screen.Contains(video + "Completed]"); i++)
+                screen = _app.Phone("wait 0.5");
+            Assert.Contains(video + "Completed]", screen);
             // Close leaves a blank application.
             Assert.Contains("First Name *\nentry: \"\"", _app.Phone("tap Close"));
             Assert.Equal("", ApplicationService.CurrentApplication.FirstName);

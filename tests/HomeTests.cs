@@ -146,7 +146,7 @@ namespace QUABETO.Recruitment.Tests
             Assert.True(string.IsNullOrEmpty(_app.App.PendingAlertId));
             Assert.DoesNotContain("New training video", _app.Phone("tap Delete"));
             Assert.Empty(AlertsManager.Shared.GetAlerts());
-            _app.Phone("back");
+            Assert.Contains("toolbar: [Notifications] [Settings]", _app.Phone("back"));
         }
 
         [Fact]

@@ -50,26 +50,14 @@ namespace QUABETO.Recruitment.Tests
         public void StartShowsTheLoginForm()
         {
             _app.Run(() => AuthenticationService.Logout());
-            // Started afresh as the phone starts it; the test run's app is put back after.
-            _app.Run(() =>
-            {
-                var app = new App();
-                Xamarin.Forms.Application.Current = app;
-                app.SendStart();
-            });
-            try
-            {
-                var screen = _app.Phone("show");
 
+            _app.Restart(screen =>
+            {
                 Assert.Contains("LoginPage", screen);
                 Assert.Contains("IMD Number", screen);
                 Assert.Contains("Password", screen);
                 Assert.Contains("Visit as guest", screen);
-            }
-            finally
-            {
-                _app.Run(() => Xamarin.Forms.Application.Current = _app.App);
-            }
+            });
         }
 
         [Fact]
@@ -119,7 +107,7 @@ namespace QUABETO.Recruitment.Tests
         }
 
         [Fact]
-        public void WithTheServerStoppedLoginSaysConnectionErrorAndRetryLoadsTheEssentialsOnceItIsBack()
+        public void WithTheServerStoppedLoginAndStartSayConnectionErrorAndRetryLoadsTheEssentialsOnceItIsBack()
         {
             _app.Run(() => AuthenticationService.Logout());
             var (vm, messages, loggedIn) = NewLogin();
@@ -134,26 +122,39 @@ namespace QUABETO.Recruitment.Tests
                 _app.RestartServer();
             }
 
-            // The token is fetched, then the server goes away before the essentials load.
-            _app.Run(() => AuthenticationService.LoginAsync(AppFixture.Imd, AppFixture.Password));
-            var token = Session.Instance.LoggedUserToken;
+            // Logged in, the phone starts again with the server gone.
+            _app.LogIn();
             try
             {
                 _app.StopServer();
-                _app.Run(() => vm.OnViewAppearing());
-                Assert.True(vm.CanRetry);
-                Assert.Equal(0, loggedIn());
+                _app.Restart(screen =>
+                {
+                    Assert.Contains("alert: Check your internet connection and try again.", screen);
+                    Assert.Contains("button #BtnRetry: Retry", screen);
+                    _app.RestartServer();
+                    // The server is back, with none of its earlier tokens.
+                    _app.Run(() => AuthenticationService.LoginAsync(AppFixture.Imd, AppFixture.Password));
+                    Assert.Contains("== HomePage", _app.Phone("answer Ok", "tap Retry"));
+                });
             }
             finally
             {
                 _app.RestartServer();
             }
-            _app.Run(() => AuthenticationService.LoginAsync(AppFixture.Imd, AppFixture.Password));
-            Assert.NotEqual(token, Session.Instance.LoggedUserToken);
+        }
 
-            _app.Run(() => vm.RetryCommand.Execute(null));
+        [Fact]
+        public void ASavedSessionThatTheServerNoLongerKnowsOpensTheLoginPageWhereLoggingInWorks()
+        {
+            _app.LogIn();
+            _app.RestartServer();
 
-            Assert.Equal(1, loggedIn());
+            _app.Restart(screen =>
+            {
+                Assert.Contains("== LoginPage", screen);
+                Assert.DoesNotContain("error", screen);
+                Assert.Contains("== HomePage", _app.Phone("type \"IMD Number\" 11111111a", "type Password secret1", "tap Login"));
+            });
         }
 
         [Fact]

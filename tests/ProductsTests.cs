@@ -178,9 +178,10 @@ namespace QUABETO.Recruitment.Tests
             Assert.Contains("First Name\nentry: \"\"\nlabel: is too short", _app.Phone("tap Delivery", "tap Payment"));
             _app.Phone("type \"First Name\" Robin", "type \"Last Name\" Buyer", "type Address \"9 Ocean Dr\"", "type City Miami",
                 "pick State Florida", "type Zip 33139", "type Phone 3055550100", "type Email robin@example.com");
-            foreach (var step in new[] { "Payment", "\"All Access Payment\"" })
-                _app.Phone($"tap {step}", "type \"Account Number\" 4111111111111111", "type \"Name as it appears\" \"Robin Buyer\"",
-                    "pick \"Exp. Month\" 12", $"pick \"Exp. Year\" {DateTime.Today.Year + 2}");
+            string Card(string step) => _app.Phone($"tap {step}", "type \"Account Number\" 4111111111111111", "type \"Name as it appears\" \"Robin Buyer\"",
+                "pick \"Exp. Month\" 12", $"pick \"Exp. Year\" {DateTime.Today.Year + 2}");
+            Assert.DoesNotContain("ACH", Card("Payment"));   // the cart's own payment takes a card only
+            Card("\"All Access Payment\"");
             Assert.Contains("Total: $19.95", _app.Phone("show"));   // All Access is paid apart
             Assert.Contains("alert \"Error\": Address is required", _app.Phone("tap Done"));   // the billing part is still asked
             _app.Phone("answer Ok", "tap Delivery", "segment \"Billing address same as shipping\" Yes");
