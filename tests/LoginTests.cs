@@ -110,7 +110,7 @@ namespace QUABETO.Recruitment.Tests
         public void WithTheServerStoppedLoginAndStartSayConnectionErrorAndRetryLoadsTheEssentialsOnceItIsBack()
         {
             _app.Run(() => AuthenticationService.Logout());
-            var (vm, messages, loggedIn) = NewLogin();
+            var (vm, messages, _) = NewLogin();
             try
             {
                 _app.StopServer();
