@@ -123,8 +123,13 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void APushedAlertRaisesTheBadgeOpensTheAlertsScreenWhichMarksItReadAndDeleteRemovesIt()
         {
-            _app.Run(() => { foreach (var a in AlertsManager.Shared.GetAlerts().ToList()) AlertsManager.Shared.DeleteAlert(a); });
+            _app.Run(() =>
+            {
+                foreach (var a in AlertsManager.Shared.GetAlerts().ToList()) AlertsManager.Shared.DeleteAlert(a);
+                AlertsManager.Shared.AddAlert(new Alert { Id = "earlier", Title = "Earlier alert", Date = DateTime.Now.AddHours(-1) });
+            });
             _app.Run(() => _app.App.MainPage = new TabMenuPage());
+            Assert.Contains("toolbar: [Notifications (1)] [Settings]", _app.Phone("show"));
             var badge = IOC.Get<IBadgeCounter>();
             var raised = new List<int>();
             Action<Alert> arrived = alert => raised.Add(badge.Badge);
@@ -139,13 +144,13 @@ namespace QUABETO.Recruitment.Tests
                 AlertsManager.Shared.AlertArrived -= arrived;
             }
 
-            Assert.Equal(new[] { 1 }, raised);
+            Assert.Equal(new[] { 2 }, raised);
             Assert.Contains("AlertsPage", screen);
-            Assert.Contains("New training video | Building Your Team", screen);
+            Assert.Contains("row 0: New training video | Building Your Team", screen);
             Assert.Contains("badge 0", screen);
             Assert.True(string.IsNullOrEmpty(_app.App.PendingAlertId));
             Assert.DoesNotContain("New training video", _app.Phone("tap Delete"));
-            Assert.Empty(AlertsManager.Shared.GetAlerts());
+            Assert.Equal(new[] { "earlier" }, AlertsManager.Shared.GetAlerts().Select(a => a.Id));
             Assert.Contains("toolbar: [Notifications] [Settings]", _app.Phone("back"));
         }
 

@@ -127,14 +127,16 @@ namespace Stubs.Phone
             }
             var old = _shown;
             _shown = chain;
+            var appearing = chain.Where(p => !old.Contains(p)).ToList();
+            // Android builds a page's toolbar again when the page appears, which drops the badges drawn on its items;
+            // all are dropped before any page appears, since a container makes its current page appear too.
+            foreach (var tool in appearing.SelectMany(p => p.ToolbarItems))
+                Screen.Badges.Remove(tool);
             foreach (var page in chain)
             {
                 Enable(page);
-                if (!old.Contains(page))
+                if (appearing.Contains(page))
                 {
-                    // Android builds a page's toolbar again when the page appears, which drops the badges drawn on its items.
-                    foreach (var tool in page.ToolbarItems)
-                        Screen.Badges.Remove(tool);
                     page.SendAppearing();
                     changed = true;
                 }
