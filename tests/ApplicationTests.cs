@@ -105,6 +105,9 @@ namespace QUABETO.Recruitment.Tests
             var app = LastApplication();
             Assert.Equal(message, "Thank you Alex Sample, application #" + app["applicationId"] + " received: IMD registration, Premium membership paid in full. Charged today: $338.95.");
             Assert.Equal(1, (int)Payment(app, "MEMBERSHIP_21")["creditCard"]["creditCardTypeID"]);
+            // The host's and the placement's SSNs go encrypted, as the applicant's.
+            foreach (var field in new[] { "ssnEnc", "hostSSNOrIDEnc", "sponserSSNOrIDEnc" })
+                Assert.Matches("^[A-Za-z0-9+/]{40,}=*$", (string)app["person"][field]);
         }
 
         [Fact]

@@ -148,10 +148,10 @@ namespace ZalveTo.Recruitment.Core.Domain
                     ["dobDay"] = DateOfBirth.Day,
                     ["dobYear"] = DateOfBirth.Year,
                     ["sponsorName"] = PlacementName,
-                    ["sponserSSNOrIDEnc"] = PlacementSSN,
+                    ["sponserSSNOrIDEnc"] = Crypto.Encrypt(PlacementSSN),
                     ["sponsorLR"] = PlacementLeft,
                     ["hostName"] = HostName,
-                    ["hostSSNOrIDEnc"] = HostSSN,
+                    ["hostSSNOrIDEnc"] = Crypto.Encrypt(HostSSN),
                     ["signatureEnc"] = GetUserSignature(), 
                     ["initials1"] = null,
                     ["initials2"] = null,
@@ -238,7 +238,7 @@ namespace ZalveTo.Recruitment.Core.Domain
                     {
                         var payment = new Obj();
                         payment["paymentTypeID"] = 1;
-                        payment["financingTermID"] = SelectedFinancingTerms.FinancingTermID;
+                        payment["financingTermID"] = SelectedFinancingTerms?.FinancingTermID;
                         //Membership type
                         payment["paymentFor"] = "MEMBERSHIP_21";
                         payment["paymentAmount"] = GetMemberPrice();
