@@ -24,7 +24,7 @@ namespace ZalveTo.Recruitment.Core
         public async Task UpdateSetting(AppSetting setting)
         {
             var resp = await Execute(setting, HttpMethod.Put);
-            if (resp.HttpStatusCode != HttpStatusCode.Created)
+            if (resp.HttpResponseMessage?.IsSuccessStatusCode != true)
             {
                 throw new Exception("An error has occurred, try again later");
             }

@@ -157,7 +157,7 @@ namespace Stubs.Server
                 if (stored == null) list.Add(stored = new AppSetting { Id = store.NextId("setting"), Key = s.Key });
                 stored.Key = s.Key;
                 stored.Value = s.Value;
-                return H.Json(ctx, stored, 201);
+                return H.Json(ctx, stored, add ? 201 : 200);
             }
         }
     }
