@@ -161,6 +161,9 @@ namespace QUABETO.Recruitment.Tests
 
             Assert.Equal(Consts.VideoHostAddress + "/files/wv01welcome-720.mp4", Menu("Welcome").VideoUrl);
             Assert.Equal(Consts.VideoHostAddress + "/files/wv03compplan-360.mp4", Menu("Compensation Plan").VideoUrl);
+            // The list comes back with its video addresses already resolved.
+            Assert.Equal(Consts.VideoHostAddress + "/files/wv01welcome-720.mp4",
+                _app.Run(async () => (await menu.GetMenuList()).Single(m => m.MenuItem == "Welcome").VideoUrl));
             Assert.Equal("", _app.Run(() => menu.ResolveVideoUrl(_app.Url + "/pages/about")));
         }
     }

@@ -38,7 +38,7 @@ namespace ZalveTo.Recruitment.Core.Services
             if (response != null)
             {
                 var menuList = response.Content;
-                menuList?.ForEach(async x =>
+                await Task.WhenAll((menuList ?? new List<MenuElement>()).Select(async x =>
                 {
                     try
                     {
@@ -50,9 +50,9 @@ namespace ZalveTo.Recruitment.Core.Services
                     }
                     catch (Exception e)
                     {
-
+                        Logger.Error(e, "GetMenuList", null);
                     }
-                });
+                }));
 
                 return menuList;
             }
@@ -73,7 +73,7 @@ namespace ZalveTo.Recruitment.Core.Services
 
         private static List<MenuElement> CreateMenuTree(List<MenuElement> menuList)
         {
-            List<MenuElement> roots = menuList.FindAll(me => me.ParentMenuId == 0);
+            List<MenuElement> roots = menuList?.FindAll(me => me.ParentMenuId == 0) ?? new List<MenuElement>();
             foreach (var root in roots)
             {
                 root.Items = menuList.FindAll(me => me.ParentMenuId == root.MenuId);
@@ -91,9 +91,9 @@ namespace ZalveTo.Recruitment.Core.Services
             {
                 return string.Empty;
             }
-            var request = GetHttpRequestMessage(basicUrl);
+            using var request = GetHttpRequestMessage(basicUrl);
             var token = new System.Threading.CancellationToken();
-            var response = await _httpClient.SendAsync(request, token);
+            using var response = await _httpClient.SendAsync(request, token);
             if (!token.IsCancellationRequested)
             {
                 var content = await response.Content.ReadAsStringAsync();
