@@ -85,6 +85,11 @@ namespace ZalveTo.Recruitment.Core
         protected async Task<IRestResponse<TResponseContent>> GetAsync<TResponseContent>(string relativePath, System.Collections.Generic.IDictionary<string, string> parameters)
             where TResponseContent : class
         {
+            if (MockResponse)
+            {
+                return await GetAsync<TResponseContent>(relativePath);
+            }
+
             var client = new RestClient().SetBaseAddress(ApiBaseAddress);
             client.SetAuthorizationHeader(Session.Instance.LoggedUserToken);
 

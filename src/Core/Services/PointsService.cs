@@ -24,7 +24,7 @@ namespace ZalveTo.Recruitment.Core.Services
                     return Points;
                 }
             }
-            catch (Exception e) { Logger.Error(e, "LoadPoints", null); }
+            catch (Exception e) when (!(e is UnauthorizedAccessException)) { Logger.Error(e, "LoadPoints", null); }
             return null;
         }
     }

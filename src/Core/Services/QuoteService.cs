@@ -34,7 +34,7 @@ namespace ZalveTo.Recruitment.Core.Services
                 }
             }
             catch (Exception e) { Logger.Error(e, "LoadQuoteFromApi", null); }
-            return null;
+            return TodaysQuote;
 
         }
     }

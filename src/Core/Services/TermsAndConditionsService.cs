@@ -28,7 +28,7 @@ namespace ZalveTo.Recruitment.Core.Services
                     return response.Content;
                 }
             }
-            catch (Exception e) { Logger.Error(e, "GetTermsAndConditions", null); }
+            catch (Exception e) when (!(e is UnauthorizedAccessException)) { Logger.Error(e, "GetTermsAndConditions", null); }
             return null;
         }
         public async Task<TermsAndConditions> GetAchTermsAndConditionsAsync()
@@ -53,7 +53,7 @@ namespace ZalveTo.Recruitment.Core.Services
                     _termsResult = AchTermsAndConditions;
                 }
             }
-            catch (Exception e) { Logger.Error(e, "GetTermsAndConditions", null); }
+            catch (Exception e) when (!(e is UnauthorizedAccessException)) { Logger.Error(e, "GetTermsAndConditions", null); }
             return _termsResult;
         }
 
