@@ -53,7 +53,7 @@ namespace ZalveTo.Recruitment.Forms
         {
             if (e.Item == ViewModel.Contacts.Last())
             {
-                Task.Run(() => ViewModel.LoadNextPageOfContacts());
+                ViewModel.LoadNextPageOfContacts();
             }
         }
 

@@ -290,7 +290,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
         private void SendTextMessage()
         {
             var msg = string.Format(GlobalService.SiteConfigs.CampaignMessage, this.CrmContact.FirstName, this.Campaign.CampaignURL);
-            var phone = this.CrmContact.Phone.Replace(" ", "").Replace("-", "");
+            var phone = (this.CrmContact.Phone ?? "").Replace(" ", "").Replace("-", "");
 
             if (!_messagingHelper.SendSms(phone, msg))
             {

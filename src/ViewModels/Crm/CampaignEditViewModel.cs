@@ -387,7 +387,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 return;
             }
 
-            var selectedVideos = _videos.Where(v => v.IsSelected).ToList();
+            var selectedVideos = _videos?.Where(v => v.IsSelected).ToList() ?? new List<CampaignVideo>();
             if (!IncludeSavingGuidebook && !ApplyFromCampaign && selectedVideos.Count == 0)
             {
                 Dialogs.Alert(SelectionWarning, "Error", "Ok");
@@ -427,6 +427,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 }
                 else
                 {
+                    IsBusy = false;
                     Dialogs.Toast(new ToastConfig($"Cannot add this campaign: {campaignResult.Item2}").SetDuration(TimeSpan.FromSeconds(6)));
                     return;
                 };
@@ -507,6 +508,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 }
                 else
                 {
+                    IsBusy = false;
                     Dialogs.Toast(
                     new ToastConfig($"Cannot save this campaign: {campaignResult.Item2}")
                     .SetDuration(TimeSpan.FromSeconds(6)));
@@ -538,7 +540,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
             {
                 var subject = "New videos for you";
                 var body = $"{string.Format(GlobalService.SiteConfigs.CampaignMessage, CrmContact.FirstName, Campaign.CampaignURL)}";
-                Device.OpenUri(new Uri($"mailto:{CrmContact.Email}?subject={subject}&body={body}"));
+                Device.OpenUri(new Uri($"mailto:{CrmContact.Email}?subject={Uri.EscapeDataString(subject)}&body={Uri.EscapeDataString(body)}"));
             }
             catch (Exception)
             {
@@ -550,7 +552,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
         void SendTextMessage()
         {
             var message = $"{string.Format(GlobalService.SiteConfigs.CampaignMessage, CrmContact.FirstName, Campaign.CampaignURL)}";
-            var number = CrmContact.Phone.Replace(" ", "").Replace("-", "");
+            var number = (CrmContact.Phone ?? "").Replace(" ", "").Replace("-", "");
             if (!_messagingHelper.SendSms(number, message))
             {
                 Dialogs.Toast(new ToastConfig($"Texting is not available")

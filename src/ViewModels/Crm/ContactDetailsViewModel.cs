@@ -186,6 +186,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
             {
                 IsBusy = true;
                 Campaigns = new List<Campaign>();
+                CampaignsAvailable = false;
                 var getCampaigns = await _campaignService.GetCampaignsForContact(CrmContact.ContactId);
                 if (getCampaigns != null && getCampaigns.Count > 0)
                 {
@@ -199,6 +200,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 }
 
                 ContactNotes = new List<ContactNote>();
+                NotesAvailable = false;
                 var getNotes = await _contactNoteService.GetNotesForContact(CrmContact.ContactId);
                 if (getNotes != null && getNotes.Count > 0)
                 {

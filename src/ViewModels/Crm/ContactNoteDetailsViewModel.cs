@@ -118,15 +118,24 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
 
         private async Task DeleteNote()
         {
-            IsBusy = true;
-
-            var result = await _contactNoteService.DeleteContactNote(Note.ContactNoteId);
-
-            IsBusy = false;
-
-            if (result)
+            try
             {
-                NavigateBack();
+                IsBusy = true;
+
+                var result = await _contactNoteService.DeleteContactNote(Note.ContactNoteId);
+
+                IsBusy = false;
+
+                if (result)
+                {
+                    NavigateBack();
+                }
+            }
+            catch (Exception ex)
+            {
+                IsBusy = false;
+
+                ExceptionsManager.Manage(this, ex);
             }
         }
     }

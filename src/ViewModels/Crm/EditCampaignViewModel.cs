@@ -319,7 +319,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
 
             var videos = new List<CampaignVideo>();
 
-            videos.AddRange(_videos.Where(v => v.IsSelected));
+            videos.AddRange(_videos?.Where(v => v.IsSelected) ?? new List<CampaignVideo>());
 
 
             if (!IncludeSavingGuidebook && !ApplyFromCampaign && videos.Count == 0) {
@@ -353,6 +353,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                     IsSaved = true; 
                     SendSMSAndEmailEnabled = IsNew && IsSaved;   
                 } else {
+                    IsBusy = false;
                     Dialogs.Toast(new ToastConfig($"Cannot save this campaign: {response.Item2}")
                                   .SetDuration(TimeSpan.FromSeconds(6)));
                     return ;
@@ -474,7 +475,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 return ;
             }
 
-            var selectedVideos = _videos.Where(v => v.IsSelected == true).ToList();
+            var selectedVideos = _videos?.Where(v => v.IsSelected == true).ToList() ?? new List<CampaignVideo>();
             if (!IncludeSavingGuidebook && !ApplyFromCampaign  && selectedVideos.Count == 0) {
                 Dialogs.Alert(SelectionWarning, "Error", "Ok");
                 return;
@@ -509,6 +510,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                     IsSaved = true; 
                     SendSMSAndEmailEnabled = IsNew && IsSaved;
                 } else {
+                    IsBusy = false;
                     Dialogs.Toast(new ToastConfig($"Cannot add this campaign: {response.Item2}")
                                   .SetDuration(TimeSpan.FromSeconds(6)));
                     return ;
@@ -533,7 +535,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
 
         void SendTextMessage() {
             var body = string.Format(GlobalService.SiteConfigs.CampaignMessage, CrmContact.FirstName, Campaign.CampaignURL);
-            var phone = CrmContact.Phone.Replace(" ", "").Replace("-", "");
+            var phone = (CrmContact.Phone ?? "").Replace(" ", "").Replace("-", "");
 
             if (!_messagingHelper.SendSms(phone, body)) {
                 Dialogs.Toast(new ToastConfig("Texting is not available")
@@ -545,7 +547,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
             try {
                 var subject = "New videos for you";
                 var body = string.Format(GlobalService.SiteConfigs.CampaignMessage, CrmContact.FirstName, Campaign.CampaignURL);
-                Device.OpenUri(new Uri($"mailto:{CrmContact.Email}?subject={subject}&body={body}"));
+                Device.OpenUri(new Uri($"mailto:{CrmContact.Email}?subject={Uri.EscapeDataString(subject)}&body={Uri.EscapeDataString(body)}"));
             } catch (Exception) {
                 Dialogs.Toast(new ToastConfig("Cannot email new campign")
                               .SetDuration(TimeSpan.FromSeconds(6)));

@@ -234,7 +234,7 @@ public class EditContactViewModel : BaseViewModel
             }
             ZipCode.Value = Contact.ZipCode;
             if (!string.IsNullOrEmpty(Contact.ContactStatusID))
-                ContactStatus.Value = GlobalService.ContactStatuses.FirstOrDefault(a => a.Id == Contact.ContactStatusID).Name;
+                ContactStatus.Value = GlobalService.ContactStatuses.FirstOrDefault(a => a.Id == Contact.ContactStatusID)?.Name;
             else
                 ContactStatus.Value = GlobalService.ContactStatuses.FirstOrDefault().Name;
         }

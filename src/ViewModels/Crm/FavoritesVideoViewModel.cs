@@ -66,13 +66,13 @@ public class FavoritesVideoViewModel : BaseViewModel
             FavoritesVideosExpandedGroup = new ObservableCollection<CampaignGroup>();
         }
 
-        public override void OnViewAppearing()
+        public override async void OnViewAppearing()
         {
             base.OnViewAppearing();
             Title = "Edit Favorite Videos";
             try
             {
-                Task.Run(async () =>
+                await Device.InvokeOnMainThreadAsync(async () =>
                {
                    IsBusy = true;
                    var data = await _campaignService.GetCampaignVideos((int)CrmContactType);

@@ -26,7 +26,7 @@ public class SelectDeviceContactViewModel : BaseViewModel
                     Contacts?.Clear();
                     _fullLoaded = false;
                     _addressBookHelper.Reload(_criteria);
-                    Task.Run(() => { LoadNextPageOfContacts(); });
+                    LoadNextPageOfContacts();
                 }
             }
         }
@@ -77,7 +77,7 @@ public class SelectDeviceContactViewModel : BaseViewModel
                     _addressBookHelper.Reload(_criteria);
                     _addressBookHelper.PageSize = 60;
                 }
-                await Task.Run(() => { LoadNextPageOfContacts(); });
+                LoadNextPageOfContacts();
             }
 
             _isFirstRun = false;
