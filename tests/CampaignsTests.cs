@@ -1,10 +1,13 @@
 /*
  * Video campaigns through their view models against stubs/Server: create, view and reorder,
- * send, edit, delete, favourites and opening one from an alert; then the grouping rules.
+ * send, edit, delete, favourites, an add or save refused or offline and opening one from an alert;
+ * then the grouping rules.
  */
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Stubs.Phone;
 using Xunit;
 using ZalveTo;
 using ZalveTo.Recruitment.Core;
@@ -20,12 +23,14 @@ namespace QUABETO.Recruitment.Tests
     [Collection("App")]
     public class CampaignsTests
     {
+        readonly AppFixture _app;
         readonly CrmHost _host;
         readonly Contact _contact;
         readonly Dictionary<string, object> _args;
 
         public CampaignsTests(AppFixture app)
         {
+            _app = app;
             _host = new CrmHost(app);
             _contact = _host.NewContact(ContactType.Prospect, "Campy");
             _args = new Dictionary<string, object> { { "Contact", _contact }, { "ContactType", ContactType.Prospect } };
@@ -33,8 +38,15 @@ namespace QUABETO.Recruitment.Tests
 
         Dictionary<string, object> With(Campaign campaign) => new Dictionary<string, object>(_args) { { "Campaign", campaign } };
 
+        Dictionary<string, object> ForNew() => With(new Campaign { ContactId = _contact.ContactId, CampaignId = Consts.DefaultId, CampaignName = "" });
+
         EditCampaignViewModel OpenEdit(Dictionary<string, object> args) =>
             _host.Open<EditCampaignViewModel>(args, vm => vm.UplineViewModel = new UplineViewModel());
+
+        // the page's view model or its near-copy, which has no page of its own
+        dynamic OpenEdit(Type type, Dictionary<string, object> args) => type == typeof(EditCampaignViewModel)
+            ? OpenEdit(args)
+            : (dynamic)_host.Open<CampaignEditViewModel>(args, vm => vm.UplineViewModel = new UplineViewModel());
 
         Campaign NewCampaign(params int[] videoIds)
         {
@@ -99,6 +111,13 @@ namespace QUABETO.Recruitment.Tests
             var shown = _host.Shown;
             Assert.Contains(shown, s => s.StartsWith("[SMS to 2055550177] Hi Campy,") && s.Contains(campaign.CampaignURL));
             Assert.Contains(shown, s => s.StartsWith("[E-mail to campy@example.com] New videos for you") && s.Contains("Hi Campy,") && s.Contains(campaign.CampaignURL));
+
+            // with no phone stored, the message goes with no number, for the user to pick one
+            _host.Clear();
+            _contact.Phone = null;
+            foreach (var sender in new[] { details, OpenEdit(typeof(EditCampaignViewModel), With(campaign)), OpenEdit(typeof(CampaignEditViewModel), With(campaign)) })
+                _host.Run(() => sender.SendTxtMsgCommand.Execute(null));
+            Assert.Equal(3, _host.Shown.Count(s => s.StartsWith("[SMS to ] Hi Campy,")));
         }
 
         [Fact]
@@ -123,20 +142,26 @@ namespace QUABETO.Recruitment.Tests
         public void DeleteConfirmedRemovesTheCampaignFromTheContactsDetails()
         {
             var campaign = NewCampaign(1);
+            var contact = _host.Open<ContactDetailsViewModel>(_args);
+            Assert.True(contact.CampaignsAvailable);
             var details = _host.Open<CampaignDetailsViewModel>(With(campaign));
             _host.Run(() => details.DeleteCommand.Execute(null));
             _host.Answer("Yes");
             Assert.True(_host.Back);
 
-            var contact = _host.Open<ContactDetailsViewModel>(_args);
+            _host.Run(() => contact.OnViewAppearing());
             Assert.Empty(contact.Campaigns);
+            Assert.False(contact.CampaignsAvailable);
         }
 
         [Fact]
         public void FavouritesSavedAreTheFavoritesOfTheNextCampaign()
         {
-            var favorites = _host.Open<FavoritesVideoViewModel>(new Dictionary<string, object> { { "ContactType", ContactType.Prospect } });
+            var offMain = false;
+            var favorites = _host.Open<FavoritesVideoViewModel>(new Dictionary<string, object> { { "ContactType", ContactType.Prospect } },
+                vm => vm.PropertyChanged += (s, e) => offMain |= !MainThread.IsMainThread);
             _host.WaitFor(() => favorites.FavoritesVideosGroup.Count > 0 && !favorites.IsBusy);
+            Assert.False(offMain);
             var videos = favorites.FavoritesVideosGroup.SelectMany(g => g).ToList();
             videos.ForEach(v => v.IsSelected = false);
             _host.Run(() => favorites.SaveCommand.Execute(null));
@@ -147,8 +172,55 @@ namespace QUABETO.Recruitment.Tests
             _host.Run(() => favorites.SaveCommand.Execute(null));
             Assert.True(_host.Back);
 
-            var edit = OpenEdit(With(new Campaign { ContactId = _contact.ContactId, CampaignId = Consts.DefaultId, CampaignName = "" }));
+            var edit = OpenEdit(ForNew());
             Assert.Equal(new[] { 2, 4 }, edit.FavoritesVideosGroup.SelectMany(g => g).Select(v => v.VideoId).OrderBy(i => i));
+        }
+
+        [Theory]
+        [InlineData(typeof(EditCampaignViewModel))]
+        [InlineData(typeof(CampaignEditViewModel))]
+        public void AnAddOrSaveTheServerRefusesSaysWhyAndEndsTheBusyState(Type type)
+        {
+            var stored = NewCampaign(1);
+            var add = OpenEdit(type, ForNew());
+            var save = OpenEdit(type, With(stored));
+            add.Name.Value = "Refused";
+            add.IncludeSavingGuidebook = true;
+            _host.Call(() => IOC.Get<IContactService>().DeleteContact(_contact.ContactId));
+
+            _host.Run(() => add.AddCommand.Execute(null));
+            _host.Run(() => save.SaveCommand.Execute(null));
+            Assert.Contains($"Cannot add this campaign: No contact was found with the id {_contact.ContactId}.", _host.Shown);
+            Assert.Contains($"Cannot save this campaign: No campaign was found with the id {stored.CampaignId}.", _host.Shown);
+            Assert.False(add.IsBusy);
+            Assert.False(save.IsBusy);
+        }
+
+        [Fact]
+        public void WithTheServerStoppedTheVideosSayConnectionErrorAndAddAsksForAVideo()
+        {
+            FavoritesVideoViewModel favorites;
+            dynamic[] edits;
+            try
+            {
+                _app.StopServer();
+                favorites = _host.Open<FavoritesVideoViewModel>(new Dictionary<string, object> { { "ContactType", ContactType.Prospect } });
+                edits = new[] { OpenEdit(typeof(EditCampaignViewModel), ForNew()), OpenEdit(typeof(CampaignEditViewModel), ForNew()) };
+            }
+            finally
+            {
+                _app.RestartServer();
+            }
+            Assert.Equal(3, _host.Results.Count(r => r == "Check your internet connection and try again."));
+            Assert.False(favorites.IsBusy);
+
+            foreach (var edit in edits)
+            {
+                edit.Name.Value = "Offline";
+                _host.Run(() => edit.AddCommand.Execute(null));
+                Assert.Equal("At least one video must be selected", _host.Dialog);
+                _host.Answer("Ok");
+            }
         }
 
         [Fact]

@@ -78,6 +78,7 @@ namespace QUABETO.Recruitment.Tests
         {
             lock (PhonePlatform.Notices) PhonePlatform.Notices.Clear();
             lock (UserDialogsImpl.Toasts) UserDialogsImpl.Toasts.Clear();
+            lock (MainThread.Errors) MainThread.Errors.Clear();
             Results.Clear();
             To = null;
             Args = null;
@@ -184,8 +185,11 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void AnEditIsStoredAndShownAndDeleteRemovesTheContact()
         {
-            var contact = _host.NewContact(ContactType.Prospect, "Editme");
+            // a status the app's list lacks shows as none
+            var contact = _host.NewContact(ContactType.Prospect, "Editme", status: "99");
             var form = _host.Open<EditContactViewModel>(Args(("Contact", contact), ("ContactType", ContactType.Prospect)));
+            Assert.Empty(MainThread.Errors);
+            Assert.Null(form.ContactStatus.Value);
             form.City.Value = "Mesa";
             _host.Run(() => form.SaveCommand.Execute(null));
             Assert.True(_host.Back);
@@ -203,13 +207,17 @@ namespace QUABETO.Recruitment.Tests
         [Fact]
         public void ImportFromTheDeviceFillsTheEditFormAndSavingStoresIt()
         {
-            var select = _host.Open<SelectDeviceContactViewModel>(Args(("ContactType", ContactType.Prospect)));
+            var offMain = false;
+            var select = _host.Open<SelectDeviceContactViewModel>(Args(("ContactType", ContactType.Prospect)),
+                vm => vm.Contacts.CollectionChanged += (s, e) => offMain |= !MainThread.IsMainThread);
             if (UserDialogsImpl.Current?.Title == "Permission")
                 _host.Answer("Allow");
             _host.WaitFor(() => select.Contacts.Count == 12);
 
-            _host.Run(() => select.Criteria = "walk");
-            _host.WaitFor(() => select.Contacts.Count == 1);
+            // a search typed over another shows only its own matches, the list changed on the main thread
+            _host.Run(() => { select.Criteria = "a"; select.Criteria = "walk"; });
+            Assert.Equal(new[] { "Walker" }, select.Contacts.Select(c => c.LastName));
+            Assert.False(offMain);
             _host.Run(() => select.AddContact(select.Contacts[0]));
             Assert.Equal(typeof(EditContactViewModel), _host.To);
 
@@ -291,11 +299,35 @@ namespace QUABETO.Recruitment.Tests
             details = _host.Open<ContactDetailsViewModel>(args);
             Assert.Equal(new[] { "First note, edited", "Second note" }, details.ContactNotes.Select(n => n.Note));
 
-            var delete = _host.Open<ContactNoteDetailsViewModel>(Args(("ContactNote", details.ContactNotes[0])));
-            _host.Run(() => delete.DeleteNoteCommand.Execute(null));
-            _host.Answer("Yes");
-            details = _host.Open<ContactDetailsViewModel>(args);
-            Assert.Equal(new[] { "Second note" }, details.ContactNotes.Select(n => n.Note));
+            // the contact's page, appearing again after each delete, shows the notes left, then none
+            foreach (var left in new[] { new[] { "Second note" }, new string[0] })
+            {
+                var delete = _host.Open<ContactNoteDetailsViewModel>(Args(("ContactNote", details.ContactNotes[0])));
+                _host.Run(() => delete.DeleteNoteCommand.Execute(null));
+                _host.Answer("Yes");
+                _host.Run(() => details.OnViewAppearing());
+                Assert.Equal(left, details.ContactNotes.Select(n => n.Note));
+            }
+            Assert.False(details.NotesAvailable);
+        }
+
+        [Fact]
+        public void WithTheServerStoppedDeletingANoteSaysConnectionErrorAndEndsTheBusyState()
+        {
+            var note = _host.Open<ContactNoteDetailsViewModel>(Args(("ContactNote", new ContactNote { ContactNoteId = 1, Note = "Kept" })));
+            try
+            {
+                _app.StopServer();
+                _host.Run(() => note.DeleteNoteCommand.Execute(null));
+                _host.Answer("Yes");
+            }
+            finally
+            {
+                _app.RestartServer();
+            }
+            Assert.Equal("Check your internet connection and try again.", _host.Results.Single());
+            Assert.False(note.IsBusy);
+            Assert.False(_host.Back);
         }
 
         [Fact]
