@@ -9,6 +9,7 @@ using System.Linq;
 using Acr.UserDialogs;
 using Newtonsoft.Json.Linq;
 using Stubs.Phone;
+using Xamarin.Forms;
 using Xunit;
 using ZalveTo;
 using ZalveTo.Recruitment.Core;
@@ -101,7 +102,33 @@ namespace QUABETO.Recruitment.Tests
             string saved = Path.Combine(PhonePlatform.DataDir, "files", "How_It_Works.mp4");
             Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "sample.mp4")), File.ReadAllBytes(saved));
             lock (UserDialogsImpl.Toasts) Assert.Contains("Video file downloaded and saved successfully.", UserDialogsImpl.Toasts);
-            video.MediaPlayer.Stop();
+
+            // Closing releases the player and its engine; appearing again makes new ones.
+            var (player, engine) = (video.MediaPlayer, video.LibVLC);
+            _app.Run(() => video.OnViewDisappearing());
+            Assert.Equal((IntPtr.Zero, IntPtr.Zero), (player.NativeReference, engine.NativeReference));
+            _app.Run(() => video.OnViewAppearing());
+            Assert.NotEqual(IntPtr.Zero, video.MediaPlayer.NativeReference);
+            _app.Run(() => video.OnViewDisappearing());
+        }
+
+        // A home row's cell follows its item when the item changes.
+        [Fact]
+        public void AHomeRowsCellFollowsItsItem()
+        {
+            CollapsingCellItem row = null;
+            CollapsingCell cell = null;
+            _app.Run(() =>
+            {
+                var list = Wapps.Forms.ViewsManager.CreateView<HomeViewModel>().FindByName<ListView>("ListView");
+                row = ((IEnumerable<CollapsingCellItem>)list.ItemsSource).First();
+                cell = (CollapsingCell)list.ItemTemplate.CreateContent();
+                cell.BindingContext = row;
+                row.IsExpanded = true;
+                row.NavigationItemList = new List<NavigationItem>();
+            });
+            Assert.True(cell.IsExpanded);
+            Assert.Same(row.NavigationItemList, cell.NavigationItemList);
         }
 
         [Fact]

@@ -8,7 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Newtonsoft.Json.Linq;
+using Plugin.Permissions;
 using Xamarin.Forms;
 using Xunit;
 using ZalveTo.Recruitment.Core;
@@ -200,6 +202,36 @@ namespace QUABETO.Recruitment.Tests
                 Assert.Equal("10", (string)order["ShippingAddress"]["State"]);
                 Assert.Equal(new[] { "101:2", "301:1" }, order["Items"].Select(i => i["Id"] + ":" + i["Quantity"]));
             }
+        }
+
+        // The cart's payment steps: each totals its own part, and the check photo asks again for a camera once denied.
+        [Fact]
+        public void PaymentSteps()
+        {
+            PaymentViewModel payment = null;
+            PaymentTNAllAccessViewModel allAccess = null;
+            _app.Run(() =>
+            {
+                NewCart();
+                CartService.AddProduct(A, 1);
+                CartService.AddProduct(AllAccess, 2);
+                CartService.Current.ShippingAndTax = 1;
+                payment = new PaymentViewModel();
+                allAccess = new PaymentTNAllAccessViewModel();
+                payment.OnViewAppearing();
+                allAccess.OnViewAppearing();
+            });
+            Assert.Equal(11, payment.Total, 6);
+            Assert.Equal(39.9, allAccess.Total, 6);
+
+            CrossPermissions.Current = new PermissionsImplementation();
+            _app.Run(() => allAccess.UploadCheckButtonCommand.Execute(null));
+            _app.Run(() => UserDialogsImpl.Current.Answer("Deny"));
+            _app.Run(() => allAccess.UploadCheckButtonCommand.Execute(null));
+            Assert.Equal("Permission", UserDialogsImpl.Current?.Title);
+            _app.Run(() => UserDialogsImpl.Current.Answer("Allow"));
+            Assert.NotEmpty(allAccess.CheckImage);
+            _app.Run(() => { payment.OnViewDisappearing(); allAccess.OnViewDisappearing(); });
         }
 
         // Rules of the cart, without the server.

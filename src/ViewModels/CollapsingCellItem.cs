@@ -1,8 +1,8 @@
 /*
  * Holds the display state for one expandable menu row: a header item whose title is shown, a list
  * of child navigation items, an icon, a colour, a rotation and some flags. Most properties notify
- * through the inherited SetProperty. NavigationItemList and IsExpanded instead raise this class's
- * own PropertyChanged event through OnPropertyChanged. Assigning child items always swaps the icon
+ * through the inherited SetProperty. NavigationItemList and IsExpanded instead notify through the
+ * inherited OnPropertyChanged, on every assignment. Assigning child items always swaps the icon
  * from the right chevron to the down chevron.
  */
 using System.Collections.Generic;
@@ -118,7 +118,6 @@ namespace ZalveTo.Recruitment.ViewModels
             }
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
         public bool IsVideo
         {
             get
@@ -140,18 +139,6 @@ namespace ZalveTo.Recruitment.ViewModels
             set
             {
                 SetProperty(ref _videoDescription, value);
-            }
-        }
-
-        /// <summary>
-        /// The null check keeps a raise with no subscribers from throwing; both callers pass the
-        /// property name explicitly, so CallerMemberName is never relied on here.
-        /// </summary>
-        void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 

@@ -125,7 +125,7 @@ namespace ZalveTo.Recruitment.ViewModels
         {
             get
             {
-                return (T)base.Value;
+                return base.Value == null ? default(T) : (T)base.Value;
             }
             set
             {

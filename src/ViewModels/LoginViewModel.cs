@@ -142,7 +142,7 @@ namespace ZalveTo.Recruitment.ViewModels
                     IsBusy = true;
                     await AuthenticationService.LoginAsync(IMDNumber, Password);
                     await GlobalService.LoadEssentials();
-                    RegisterNotificationsIfNeeded();
+                    await RegisterNotificationsIfNeeded();
                     await QUABETO.Recruitment.Core.Services.VersionControlService.Validate();
                     IsBusy = false;
                     DidLoggedIn?.Invoke();

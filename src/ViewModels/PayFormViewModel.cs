@@ -279,17 +279,21 @@ namespace ZalveTo.Recruitment.ViewModels
                     if (file != null)
                     {
                         byte[] fileBytes = null;
+                        using (file)
                         using (var memoryStream = new MemoryStream())
+                        using (var stream = file.GetStream())
                         {
-                            await file.GetStream().CopyToAsync(memoryStream);
+                            await stream.CopyToAsync(memoryStream);
                             memoryStream.Position = 0;
                             fileBytes = memoryStream.ToArray();
                         }
                         CheckImage = fileBytes;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    App.Current.IsTakingPhoto = false;
+                    ExceptionsManager.Manage(this, ex);
                 }
 
             }
@@ -308,11 +312,6 @@ namespace ZalveTo.Recruitment.ViewModels
 
                 if (status != PermissionStatus.Granted)
                 {
-                    if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera))
-                    {
-                        return false;
-                    }
-
                     status = (await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera))[Permission.Camera];
                 }
 

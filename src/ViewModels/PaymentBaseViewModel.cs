@@ -343,9 +343,11 @@ namespace ZalveTo.Recruitment.ViewModels
                     {
                         byte[] data = null;
 
+                        using (file)
                         using (var memoryStream = new MemoryStream())
+                        using (var stream = file.GetStream())
                         {
-                            await file.GetStream().CopyToAsync(memoryStream);
+                            await stream.CopyToAsync(memoryStream);
                             memoryStream.Position = 0;
                             data = memoryStream.ToArray();
                         }
@@ -353,9 +355,10 @@ namespace ZalveTo.Recruitment.ViewModels
                         CheckImage = data;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // Do nothing
+                    App.Current.IsTakingPhoto = false;
+                    ExceptionsManager.Manage(this, ex);
                 }
             }
             else
@@ -385,10 +388,6 @@ namespace ZalveTo.Recruitment.ViewModels
                 var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
                 if (status != PermissionStatus.Granted)
                 {
-                    if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera))
-                    {
-                        return false;
-                    }
                     var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
                     status = results[Permission.Camera];
                 }

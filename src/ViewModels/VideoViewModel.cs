@@ -81,6 +81,10 @@ namespace ZalveTo.Recruitment.ViewModels
         {
             base.OnViewDisappearing();
             _orientationHandler.ForcePortrait();
+            var mediaPlayer = MediaPlayer;
+            MediaPlayer = null;
+            mediaPlayer?.Dispose();
+            LibVLC?.Dispose();
         }
 
         public override void OnViewAppearing()
@@ -100,6 +104,7 @@ namespace ZalveTo.Recruitment.ViewModels
                 Fullscreen = true,
                 AspectRatio = "16:9"
             };
+            media.Dispose();
         }
 
         public async Task DownloadFile()

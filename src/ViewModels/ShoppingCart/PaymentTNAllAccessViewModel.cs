@@ -21,7 +21,7 @@ namespace ZalveTo.Recruitment.ViewModels.ShoppingCart
         public override void OnViewAppearing()
         {
             base.OnViewAppearing();
-            PaymentMethod currentPayment = CartService.Current.Payment;
+            PaymentMethod currentPayment = CartService.Current.PaymentForTNAllAccess;
 
             if (currentPayment != null && currentPayment.CreditCard)
             {
@@ -39,6 +39,7 @@ namespace ZalveTo.Recruitment.ViewModels.ShoppingCart
             {
                 PaymentItems.Add(new PaymentItem() { Item = item.Product.Name, Price = item.Product.AutoShipPrice });
             }
+            CartService_CartChanged();
         }
 
         public override void OnViewDisappearing()

@@ -43,7 +43,7 @@ namespace ZalveTo.Recruitment.ViewModels.ShoppingCart
                     PaymentItems.Add(new PaymentItem() { Item = item.Product.Name, Price = item.Product.Price });
                 }
             }
-            Total = (double)CartService.GetTotal();
+            Total = (double)CartService.GetTotalWithoutTNAllAccess();
 
         }
         public override void OnViewDisappearing()

@@ -21,8 +21,8 @@ namespace Plugin.Permissions
                 return Task.FromResult(_statuses.TryGetValue(permission, out var s) ? s : PermissionStatus.Unknown);
         }
 
-        // The user is asked again each time, so no rationale ever has to be shown first.
-        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => Task.FromResult(false);
+        // As on Android, a permission the user has denied asks for a rationale; a request still asks the user again.
+        public async Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => await CheckPermissionStatusAsync(permission) == PermissionStatus.Denied;
 
         public async Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
