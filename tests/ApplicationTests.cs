@@ -9,6 +9,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using Plugin.Segmented.Control;
+using Stubs.Phone;
 using Xunit;
 using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Domain;
@@ -159,6 +161,8 @@ namespace QUABETO.Recruitment.Tests
             Card("4111111111111", "Fina Sample");
             var message = Sign();
             _app.Phone("tap Close");
+            // The next applicant accepts the financing terms anew.
+            Assert.False(((ApplicationPage)PhonePlatform.CurrentPage).ViewModel.AcceptedFinancingTC);
 
             var app = LastApplication();
             Assert.Equal("30000", (string)app["caricoApplication"]["salary"]);
@@ -194,6 +198,20 @@ namespace QUABETO.Recruitment.Tests
             Assert.Equal(lastFour, (string)Payment(app, "TNALLACCESS_MONTHLY")["creditCard"]["lastFour"]);
         }
 
+        // Declined terms leave the payment step closed; accepted, it opens.
+        [Fact]
+        public void PaymentOpensOnlyWithTheTermsAccepted()
+        {
+            Open();
+            Personal("Dana");
+            Plan("\"Pay in full\"", "No");
+            Upline();
+            Assert.Contains("Premium Membership Agreement", _app.Phone("tap Payment"));
+            Assert.DoesNotContain("Name as it appears", _app.Phone("tap Decline"));
+            _app.Phone("tap Payment");
+            Assert.Contains("Name as it appears", Accept());
+        }
+
         // A step is shown only for its choice in Plan; hidden, it is skipped when the next step opens.
         [Fact]
         public void HiddenStepsAreSkipped()
@@ -204,7 +222,11 @@ namespace QUABETO.Recruitment.Tests
 
             var plan = Plan("\"Pay in full\"", "No");
             Assert.All(steps, step => Assert.DoesNotContain(step, plan));
+            // A tap on another segment tells the plan once.
+            int changes = 0;
+            _app.Run(() => ((TNSegmentedCell)Commands.Find("How would you like to pay", i => i.Element is SegmentedControl, "").Element.Parent.Parent).ValueChanged += (s, e) => changes++);
             plan = _app.Phone("segment \"How would you like to pay\" Financing", "segment \"All Access\" Yes");
+            Assert.Equal(1, changes);
             Assert.All(steps, step => Assert.Contains(step, plan));
             plan = _app.Phone("segment \"How would you like to pay\" \"Pay in full\"", "segment \"All Access\" No");
             Assert.All(steps, step => Assert.DoesNotContain(step, plan));

@@ -167,6 +167,11 @@ namespace QUABETO.Recruitment.Tests
 
             Assert.Contains("VisitAsGuestPage", screen);
             Assert.Contains(new VisitAsGuestViewModel().Url.ToString(), screen);
+            // An alert opens over the page; back on it, the loaded page is not busy again.
+            _app.Phone("push {\"Title\":\"Guest alert\",\"Type\":1}", "tap Delete");
+            screen = _app.Phone("back");
+            Assert.Contains("VisitAsGuestPage", screen);
+            Assert.DoesNotContain("loading", screen);
         }
 
         [Theory]

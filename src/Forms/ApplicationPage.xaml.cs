@@ -264,6 +264,11 @@ namespace ZalveTo.Recruitment.Forms
                         {
                             isTermsAccepted = true;
                         }
+                        else
+                        {
+                            wizard.CloseStep(false);
+                            return;
+                        }
 
                         if (isFinancingTermsAcceptted == false)
                         {
@@ -273,6 +278,10 @@ namespace ZalveTo.Recruitment.Forms
                                 {
                                     ViewModel.AcceptedFinancingTC = true;
                                     wizard.OpenStep(5, false);
+                                }
+                                else
+                                {
+                                    wizard.CloseStep(false);
                                 }
                             });
                         }
@@ -381,6 +390,7 @@ namespace ZalveTo.Recruitment.Forms
             ViewModel.AcceptedTCBoth = false;
             ViewModel.AcceptedTCIMD = false;
             ViewModel.AcceptedTCMemberOnly = false;
+            ViewModel.AcceptedFinancingTC = false;
             ViewModel.SignatureImage = null;
 
             ClearPaymentViews(StepPayment.ContentView.Content as PaymentBaseView);

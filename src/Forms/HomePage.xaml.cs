@@ -23,11 +23,6 @@ namespace ZalveTo.Recruitment.Forms
         {
             InitializeComponent();
 
-            AlertsManager.Shared.AlertArrived += obj =>
-                         {
-                             RefreshNotificationsBadge();
-                         };
-
             if (Device.RuntimePlatform == Device.Android)
             {
                 var settingsItem = new ToolbarItem("Settings", "settings.png", () => ViewModel.GoToSettingsPageCommand.Execute(null), ToolbarItemOrder.Secondary, 0);
@@ -54,6 +49,18 @@ namespace ZalveTo.Recruitment.Forms
             NavigationPage.SetHasBackButton(this, false);
             this.RefreshNotificationsBadge(true);
             this.ShowPendingAlert();
+            AlertsManager.Shared.AlertArrived += AlertsManager_AlertArrived;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            AlertsManager.Shared.AlertArrived -= AlertsManager_AlertArrived;
+        }
+
+        void AlertsManager_AlertArrived(Alert obj)
+        {
+            RefreshNotificationsBadge();
         }
 
         public new void Appear()
@@ -80,8 +87,7 @@ namespace ZalveTo.Recruitment.Forms
                 if (!fromAppearing && FUtils.GetCurrentPage(null) != this)
                     return;
 
-                if (nonReadAlerts > 0)
-                    DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, this.NotificationsItem, nonReadAlerts.ToString(), Color.Red, Color.White);
+                DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, this.NotificationsItem, nonReadAlerts > 0 ? nonReadAlerts.ToString() : "", Color.Red, Color.White);
             }
             else if (Device.RuntimePlatform == Device.iOS)
             {

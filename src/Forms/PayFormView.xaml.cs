@@ -162,6 +162,7 @@ namespace ZalveTo.Recruitment.Forms
 				if (results[0].Code == 123123.ToString())
 				{
 					base.ViewModel_Validated(sender, results);
+					return;
 				}
 			}
 

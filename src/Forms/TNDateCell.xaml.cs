@@ -51,7 +51,7 @@ namespace ZalveTo.Recruitment.Forms
 			// The limits and selected date are copied only when the field's minimum differs from
 			// the picker's, so a reappearing cell whose picker already matches keeps its current
 			// selection.
-			if ((DateTime)Field.MinValue != TxtValue.MinimumDate)
+			if ((Field.MinValue as DateTime?) != TxtValue.MinimumDate)
 			{
 				if (Field.MinValue != null && Field.MinValue is DateTime)
 					TxtValue.MinimumDate = (DateTime)Field.MinValue;
@@ -66,6 +66,10 @@ namespace ZalveTo.Recruitment.Forms
             if (Field.RequiredMark)
             {
                 LblTitle.Text = Field.Title + " *";
+            }
+            else
+            {
+                LblTitle.Text = Field.Title;
             }
 
             TxtValue.Unfocused += TxtValue_Unfocused;

@@ -1,6 +1,6 @@
 /*
- * Lets the user choose a Field's value from its Options in a list cell. Option strings are added
- * to the picker when the binding context changes. On appearing, the picker selects Field.Value and
+ * Lets the user choose a Field's value from its Options in a list cell. Option strings replace
+ * the picker's items when the binding context changes. On appearing, the picker selects Field.Value and
  * then keeps the two in step both ways: the picker's selection writes Field.Value, and a Value
  * change on the field moves the picker. Validation results raised by the field are shown once the
  * parent form has been validated.
@@ -52,6 +52,10 @@ namespace ZalveTo.Recruitment.Forms
             {
                 LblTitle.Text = Field.Title + " *";
             }
+            else
+            {
+                LblTitle.Text = Field.Title;
+            }
 
             Field.PropertyChanged += Field_PropertyChanged;
 
@@ -98,6 +102,7 @@ namespace ZalveTo.Recruitment.Forms
 				LblTitle.BindingContext = this;
 
 			// To initialize the picker
+			TxtValue.Items.Clear();
 			if (Field.Options != null)
 			{
 				// Options are added as their ToString text, in the order Field.Options gives them.
@@ -112,6 +117,7 @@ namespace ZalveTo.Recruitment.Forms
 
 			Field.Validated -= Field_Validated;
             Field.PropertyChanged -= Field_PropertyChanged;
+            TxtValue.SelectedIndexChanged -= TxtValue_SelectedIndexChanged;
 		}
 
         private void Handle_Tapped(object sender, EventArgs e)

@@ -131,16 +131,15 @@ namespace ZalveTo.Recruitment.Forms
             if (e.PropertyName == nameof(SegAnswers.SelectedSegment))
             {
                 // Every SelectedSegment change, including one made in code, updates Field before
-                // listeners are told.
+                // the segment-selected handler tells listeners.
                 Field.Value = SegAnswers.SelectedSegment;
-
-                ValueChanged?.Invoke(sender, e);
             }
         }
 
         /// <summary>
         /// Field must be set. Field is zeroed first. If the selection then moves, the property
-        /// handler writes 0 again and raises ValueChanged, as long as the cell is shown.
+        /// handler writes 0 again and the segment-selected handler raises ValueChanged, as long as
+        /// the cell is shown.
         /// </summary>
         public void Reset()
         {

@@ -1,6 +1,6 @@
 /*
- * Shows the guest web page and keeps the view model busy from each appearance until the web view
- * finishes a navigation.
+ * Shows the guest web page and keeps the view model busy from its appearance until the web view
+ * finishes its first navigation; a return to the page, which loads nothing, leaves it idle.
  */
 using Xamarin.Forms;
 
@@ -8,6 +8,8 @@ namespace ZalveTo.Recruitment.Forms
 {
     public partial class VisitAsGuestPage : TNContentPage
     {
+        bool _navigated;
+
         public VisitAsGuestPage()
         {
             InitializeComponent();
@@ -19,11 +21,13 @@ namespace ZalveTo.Recruitment.Forms
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            ViewModel.IsBusy = true;
+            if (!_navigated)
+                ViewModel.IsBusy = true;
         }
 
         void WebView_Navigated(object sender, Xamarin.Forms.WebNavigatedEventArgs e)
         {
+            _navigated = true;
             ViewModel.IsBusy = false;
         }
     }
