@@ -67,6 +67,8 @@ namespace ZalveTo.Recruitment.Forms
 
             if (ViewModel != null)
             {
+                if (_subscribedViewModel != null)
+                    _subscribedViewModel.PropertyChanged -= ViewModel_PropertyChanged;
                 _subscribedViewModel = ViewModel;
                 ViewModel.PropertyChanged += ViewModel_PropertyChanged;
                 ViewModel.ShowMessageDelegate = ShowMessage;

@@ -12,6 +12,8 @@ namespace ZalveTo.Recruitment.Forms
 {
     public partial class ProductMenuCell : TreeViewCell
     {
+        TreeNode _node;
+
         public ProductMenuCell()
         {
             InitializeComponent();
@@ -26,9 +28,11 @@ namespace ZalveTo.Recruitment.Forms
 
             // The indent grows 25 per level; for example, level 2 gives a left padding of 50.
             Container.Padding = new Thickness(Node.Level * 25, 0, 0, 0);
-            // Unsubscribing first stops a recycled cell from attaching the same handler twice to a
-            // node it binds again.
-            Node.PropertyChanged -= Node_PropertyChanged;
+            // Unsubscribing from the node bound before stops a recycled cell from staying on an old
+            // node or attaching the same handler twice to a node it binds again.
+            if (_node != null)
+                _node.PropertyChanged -= Node_PropertyChanged;
+            _node = Node;
             Node.PropertyChanged += Node_PropertyChanged;
             RefreshChevron();
             LblTitle.HeightRequest = Node.Level == 0 ? 55 : 45;

@@ -99,9 +99,9 @@ namespace ZalveTo.Recruitment.Forms
 
                 IOC.Get<IGlobalHelper>().SendEmail("mobile-feedback@support.example", emailSubject, emailBody);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ExceptionsManager.Manage(this.ViewModel, ex);
             }
         }
 

@@ -68,6 +68,15 @@ namespace ZalveTo.Recruitment.Forms
             base.OnAppearing();
         }
 
+        // Handle when the Field property is about to change: the old Field stops driving the cell.
+        protected override void OnPropertyChanging([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanging(propertyName);
+
+            if (propertyName == "Field" && Field != null)
+                Field.ValueChanged -= Field_ValueChanged;
+        }
+
         // Handle when the Label and Field property are changed.
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

@@ -48,6 +48,14 @@ namespace QUABETO.Recruitment.Core.Common.Controls.Forms
         }
         #endregion
         
+        protected override void OnPropertyChanging(string propertyName = null)
+        {
+            base.OnPropertyChanging(propertyName);
+            // The field being replaced stops driving the selector.
+            if (propertyName == nameof(Field) && Field != null)
+                Field.ValueChanged -= Field_ValueChanged;
+        }
+
         protected override void OnPropertyChanged(string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);

@@ -53,6 +53,16 @@ namespace QUABETO.Recruitment.Core.Common.Controls.Forms
         public event EventHandler Completed;
         public Keyboard Keyboard { get; set; }
 
+        protected override void OnPropertyChanging([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanging(propertyName);
+
+            if (propertyName == nameof(Field) && Field != null)
+            {
+                Field.Validated -= Field_Validated;
+            }
+        }
+
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
