@@ -140,8 +140,6 @@ public class SelectDeviceContactViewModel : BaseViewModel
                 var status = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Contacts);
                 if (status != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                 {
-                    if (await Plugin.Permissions.CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Plugin.Permissions.Abstractions.Permission.Contacts))
-                        return false;
                     var results = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Contacts);
                     status = results[Plugin.Permissions.Abstractions.Permission.Contacts];
                 }
