@@ -28,8 +28,7 @@ namespace ZalveTo
         {
             try
             {
-                var service = Resolver.Get<T>();
-                return service;
+                return Resolver.Get<T>();
             }
             catch (Exception ex)
             {
