@@ -519,7 +519,7 @@ namespace ZalveTo.Recruitment.Forms
         {
             if (results.Count > 0)
             {
-                if (results[0].Code == 562345.ToString())
+                if (results[0].Code == ApplicationViewModel.SignatureMissingError.ToString())
                 {
                     var signaturePage = new SignaturePage();
                     signaturePage.SavedSignature += SignaturePage_SavedSignature;
@@ -528,7 +528,7 @@ namespace ZalveTo.Recruitment.Forms
                     DependencyService.Get<QUABETO.Recruitment.Core.Common.ISignaturePadText>().TextPad("APPLICANT MUST SIGN HERE");
                     await Navigation.PushModalAsync(signature);
                 }
-                else if (results[0].Code == 55241.ToString())
+                else if (results[0].Code == ApplicationViewModel.ServerError.ToString())
                 {
                     await DisplayAlert("Error", results[0].Message, "Ok");
                 }
