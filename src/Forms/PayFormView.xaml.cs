@@ -159,7 +159,7 @@ namespace ZalveTo.Recruitment.Forms
 		{
 			if (results.Count > 0)
 			{
-				if (results[0].Code == 123123.ToString())
+				if (results[0].Code == PayFormViewModel.CameraError.ToString())
 				{
 					base.ViewModel_Validated(sender, results);
 					return;

@@ -204,7 +204,7 @@ namespace ZalveTo.Recruitment.Forms
 
 			if (results.Count > 0)
 			{
-				if(results[0].Code == 123123.ToString())
+				if(results[0].Code == PaymentBaseViewModel.CameraError.ToString())
 				{
 					base.ViewModel_Validated(sender, results);
 					return;
