@@ -567,7 +567,7 @@ namespace ZalveTo.Recruitment.Forms
             if (answer)
             {
                 Xamarin.Forms.MultiPage<Xamarin.Forms.Page> multiPage = TabMenuPage.Current;
-                multiPage.CurrentPage = multiPage.Children[2];
+                multiPage.CurrentPage = multiPage.Children[(int)TabbedViewModelType.ProductsVm];
             }
         }
 
