@@ -448,7 +448,7 @@ namespace ZalveTo.Recruitment.Forms
             var fakeEmail = GetFakeEmailAddress();
 
             // Step Personal
-            var model = (StepPersonal.ContentView.Content as PersonalView).ViewModel as ZalveTo.Recruitment.ViewModels.Application.PersonalViewModel;
+            var model = (StepPersonal.ContentView.Content as PersonalView).ViewModel;
             model.FirstName.Value = "Alex";
             model.LastName.Value = "Sample";
             model.Email.Value = fakeEmail;
@@ -462,7 +462,7 @@ namespace ZalveTo.Recruitment.Forms
             model.DateOfBirth.Value = DateTime.Today.AddYears(-22);
 
             // Step Upline
-            var model2 = (StepUpline.ContentView.Content as UplineView).ViewModel as UplineViewModel;
+            var model2 = (StepUpline.ContentView.Content as UplineView).ViewModel;
             model2.HostName.Value = "Alex Sample";
             model2.HostSSN.Value = "123-22-1123";
             model2.PlacementName.Value = "Jamie Sample";
