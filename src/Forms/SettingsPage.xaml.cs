@@ -17,11 +17,11 @@ namespace ZalveTo.Recruitment.Forms
         public SettingsPage()
         {
             InitializeComponent();
-            var item1 = new SettingsItem()
+            var itemFeedback = new SettingsItem()
             {
                 Text = "Email Us Your Feedback"
             };
-            var item2 = new SettingsItem()
+            var itemFAQs = new SettingsItem()
             {
                 Text = "FAQs"
             };
@@ -30,19 +30,19 @@ namespace ZalveTo.Recruitment.Forms
                 Text = "Change Log"
             };
 
-            var item3 = new SettingsItem()
+            var itemNotifications = new SettingsItem()
             {
                 Text = "Notifications"
             };
-            var item4 = new SettingsItem()
+            var itemLogOut = new SettingsItem()
             {
                 Text = "Log Out"
             };
-            item4.Action += DidPressLogout;
+            itemLogOut.Action += DidPressLogout;
 
-            item2.Action += DidPressFAQ;
-            item1.Action += DidPressSendEmail;
-            item3.Action += DidPressNotification;
+            itemFAQs.Action += DidPressFAQ;
+            itemFeedback.Action += DidPressSendEmail;
+            itemNotifications.Action += DidPressNotification;
 
             itemChangeLog.Action += () =>
             {
@@ -50,11 +50,11 @@ namespace ZalveTo.Recruitment.Forms
             };
             var options = new List<SettingsItem>
             {
-                item1,
-                item2,
+                itemFeedback,
+                itemFAQs,
                 itemChangeLog,
-                item3,
-                item4
+                itemNotifications,
+                itemLogOut
             };
 
             this.SettingsListView.ItemsSource = options;
