@@ -338,9 +338,9 @@ namespace ZalveTo.Recruitment.Forms
         {
             var tcPage = ViewsManager.CreateView<ZalveTo.Recruitment.ViewModels.TermsAndConditionsViewModel>() as TermsAndConditionsPage;
             tcPage.ViewModel.PaymentMode = PaymentMode.PayInFull;
-            var tcPage2 = new NavigationPage(tcPage);
-            tcPage2.BarBackgroundColor = Styles.ToolbarColor;
-            Navigation.PushModalAsync(tcPage2);
+            var tcNavigationPage = new NavigationPage(tcPage);
+            tcNavigationPage.BarBackgroundColor = Styles.ToolbarColor;
+            Navigation.PushModalAsync(tcNavigationPage);
             tcPage.Finished += finished;
         }
 
@@ -348,9 +348,9 @@ namespace ZalveTo.Recruitment.Forms
         {
             var tcPage = ViewsManager.CreateView<ZalveTo.Recruitment.ViewModels.TermsAndConditionsViewModel>() as TermsAndConditionsPage;
             tcPage.ViewModel.PaymentMode = PaymentMode.Financing;
-            var tcPage2 = new NavigationPage(tcPage);
-            tcPage2.BarBackgroundColor = Styles.ToolbarColor;
-            Navigation.PushModalAsync(tcPage2);
+            var tcNavigationPage = new NavigationPage(tcPage);
+            tcNavigationPage.BarBackgroundColor = Styles.ToolbarColor;
+            Navigation.PushModalAsync(tcNavigationPage);
             tcPage.Finished += finished;
         }
 
