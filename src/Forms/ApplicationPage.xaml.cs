@@ -398,10 +398,10 @@ namespace ZalveTo.Recruitment.Forms
 
             SetTNAllAccessVisible(false);
 
-            var mStatus = (StepPersonal.ContentView.Content as PersonalView).FindByName<TNPickerCell>("CellState");
-            if (mStatus != null)
+            var mState = (StepPersonal.ContentView.Content as PersonalView).FindByName<TNPickerCell>("CellState");
+            if (mState != null)
             {
-                mStatus.Reset();
+                mState.Reset();
             }
 
             var mMonth = (StepPayment.ContentView.Content as PaymentBaseView).FindByName<TNPickerCell>("CellCCExpDateMonth");
