@@ -11,7 +11,7 @@ namespace ZalveTo.Recruitment.Forms
 {
 	public partial class EditCampaignPage : TNContentPage
 	{
-		private bool _firstTime;
+		private bool _saveItemAdded;
 
 		public EditCampaignPage ()
 		{
@@ -50,12 +50,12 @@ namespace ZalveTo.Recruitment.Forms
 
 			lvGroupedVideos.ItemSelected += LvVideos_ItemSelected;
 
-			if (!_firstTime && ViewModel != null && !ViewModel.IsNew) {
+			if (!_saveItemAdded && ViewModel != null && !ViewModel.IsNew) {
 				ToolbarItems.Add (new ToolbarItem ("save", "ico_done_white.png", () => {
 					ViewModel?.SaveCommand.Execute (null);
 				}, ToolbarItemOrder.Primary));
 
-				_firstTime = true;
+				_saveItemAdded = true;
 			}
 		}
 
