@@ -46,11 +46,11 @@ namespace ZalveTo.Recruitment.Forms
             Tapped += Handle_Tapped;
 
             // To ensure the entire cell is clickable
-            var tapTap = new TapGestureRecognizer();
-            tapTap.Tapped += (s, e) =>  {
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += (s, e) =>  {
                 TxtValue.Focus();
             };
-            slMain.GestureRecognizers.Add(tapTap);
+            slMain.GestureRecognizers.Add(tapGestureRecognizer);
 
 			// Reset the secure keyboard after creating it, so the
 			// system resets it and keeps changing...
