@@ -62,12 +62,12 @@ namespace ZalveTo.Recruitment.Forms
 
 			if (!SegUseSamePayment.IsVisible) return;
 			
-			var opacity = SegUseSamePayment.SelectedSegment == 0 ? 0 : 1;
+			var opacity = SegUseSamePayment.SelectedSegment == (int)UseSamePaymentState.Same ? 0 : 1;
             SegPayment.Opacity = opacity;
             TvCreditCard.Opacity = opacity;
             TvACH.Opacity = opacity;
 
-            LblPayInFull.IsVisible = ShowUseSamePaymentControl && SegUseSamePayment.SelectedSegment == 0;
+            LblPayInFull.IsVisible = ShowUseSamePaymentControl && SegUseSamePayment.SelectedSegment == (int)UseSamePaymentState.Same;
         }
 
         private void SegPayment_OnSegmentSelected(object sender, SegmentSelectEventArgs e)
