@@ -4,7 +4,6 @@
  */
 using System.ComponentModel;
 using Xamarin.Forms;
-using TNViewModel = ZalveTo.Recruitment.ViewModels.BaseViewModel;
 
 namespace ZalveTo.Recruitment.Forms
 {
@@ -27,7 +26,7 @@ namespace ZalveTo.Recruitment.Forms
 				case nameof(FAQsViewModel.ShowEmptyMessage):
 					LblEmptyMessage.IsVisible = viewModel.ShowEmptyMessage;
 					break;
-				case nameof(TNViewModel.IsBusy):
+				case nameof(FAQsViewModel.IsBusy):
 					// Only the change to not busy acts here; turning busy again leaves the list
 					// visible.
 					if (!viewModel.IsBusy)
