@@ -338,9 +338,9 @@ namespace ZalveTo.Recruitment.Forms
         {
             var tcPage = ViewsManager.CreateView<ZalveTo.Recruitment.ViewModels.TermsAndConditionsViewModel>() as TermsAndConditionsPage;
             tcPage.ViewModel.PaymentMode = PaymentMode.PayInFull;
-            var tcPage2 = new NavigationPage(tcPage);
-            tcPage2.BarBackgroundColor = Styles.ToolbarColor;
-            Navigation.PushModalAsync(tcPage2);
+            var tcNavigationPage = new NavigationPage(tcPage);
+            tcNavigationPage.BarBackgroundColor = Styles.ToolbarColor;
+            Navigation.PushModalAsync(tcNavigationPage);
             tcPage.Finished += finished;
         }
 
@@ -348,9 +348,9 @@ namespace ZalveTo.Recruitment.Forms
         {
             var tcPage = ViewsManager.CreateView<ZalveTo.Recruitment.ViewModels.TermsAndConditionsViewModel>() as TermsAndConditionsPage;
             tcPage.ViewModel.PaymentMode = PaymentMode.Financing;
-            var tcPage2 = new NavigationPage(tcPage);
-            tcPage2.BarBackgroundColor = Styles.ToolbarColor;
-            Navigation.PushModalAsync(tcPage2);
+            var tcNavigationPage = new NavigationPage(tcPage);
+            tcNavigationPage.BarBackgroundColor = Styles.ToolbarColor;
+            Navigation.PushModalAsync(tcNavigationPage);
             tcPage.Finished += finished;
         }
 
@@ -398,10 +398,10 @@ namespace ZalveTo.Recruitment.Forms
 
             SetTNAllAccessVisible(false);
 
-            var mStatus = (StepPersonal.ContentView.Content as PersonalView).FindByName<TNPickerCell>("CellState");
-            if (mStatus != null)
+            var mState = (StepPersonal.ContentView.Content as PersonalView).FindByName<TNPickerCell>("CellState");
+            if (mState != null)
             {
-                mStatus.Reset();
+                mState.Reset();
             }
 
             var mMonth = (StepPayment.ContentView.Content as PaymentBaseView).FindByName<TNPickerCell>("CellCCExpDateMonth");
@@ -448,7 +448,7 @@ namespace ZalveTo.Recruitment.Forms
             var fakeEmail = GetFakeEmailAddress();
 
             // Step Personal
-            var model = (StepPersonal.ContentView.Content as PersonalView).ViewModel as ZalveTo.Recruitment.ViewModels.Application.PersonalViewModel;
+            var model = (StepPersonal.ContentView.Content as PersonalView).ViewModel;
             model.FirstName.Value = "Alex";
             model.LastName.Value = "Sample";
             model.Email.Value = fakeEmail;
@@ -462,7 +462,7 @@ namespace ZalveTo.Recruitment.Forms
             model.DateOfBirth.Value = DateTime.Today.AddYears(-22);
 
             // Step Upline
-            var model2 = (StepUpline.ContentView.Content as UplineView).ViewModel as UplineViewModel;
+            var model2 = (StepUpline.ContentView.Content as UplineView).ViewModel;
             model2.HostName.Value = "Alex Sample";
             model2.HostSSN.Value = "123-22-1123";
             model2.PlacementName.Value = "Jamie Sample";
@@ -519,7 +519,7 @@ namespace ZalveTo.Recruitment.Forms
         {
             if (results.Count > 0)
             {
-                if (results[0].Code == 562345.ToString())
+                if (results[0].Code == ApplicationViewModel.SignatureMissingError.ToString())
                 {
                     var signaturePage = new SignaturePage();
                     signaturePage.SavedSignature += SignaturePage_SavedSignature;
@@ -528,7 +528,7 @@ namespace ZalveTo.Recruitment.Forms
                     DependencyService.Get<QUABETO.Recruitment.Core.Common.ISignaturePadText>().TextPad("APPLICANT MUST SIGN HERE");
                     await Navigation.PushModalAsync(signature);
                 }
-                else if (results[0].Code == 55241.ToString())
+                else if (results[0].Code == ApplicationViewModel.ServerError.ToString())
                 {
                     await DisplayAlert("Error", results[0].Message, "Ok");
                 }
@@ -567,7 +567,7 @@ namespace ZalveTo.Recruitment.Forms
             if (answer)
             {
                 Xamarin.Forms.MultiPage<Xamarin.Forms.Page> multiPage = TabMenuPage.Current;
-                multiPage.CurrentPage = multiPage.Children[2];
+                multiPage.CurrentPage = multiPage.Children[(int)TabbedViewModelType.ProductsVm];
             }
         }
 
