@@ -23,7 +23,7 @@ namespace ZalveTo.Recruitment.Core
             {
                 if (tokenResponse.Json != null)
                 {
-                    loginResponse.Error = tokenResponse.Json.GetValue("error_description").ToString().ToString();
+                    loginResponse.Error = tokenResponse.Json.GetValue("error_description").ToString();
                 }
                 else
                 {
