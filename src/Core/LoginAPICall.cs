@@ -44,8 +44,8 @@ namespace ZalveTo.Recruitment.Core
         {
             try
             {
-                var httpClient = new TokenClient(Consts.AuthorizationApiBaseAddress, Consts.AuthorizationApiClientId, Consts.AuthorizationApiClientSecret);
-                var response = await httpClient.
+                var tokenClient = new TokenClient(Consts.AuthorizationApiBaseAddress, Consts.AuthorizationApiClientId, Consts.AuthorizationApiClientSecret);
+                var response = await tokenClient.
                     RequestResourceOwnerPasswordAsync(username, password, Consts.AuthorizationApiScope);
                
                 return response;
