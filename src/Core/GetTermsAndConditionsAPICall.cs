@@ -20,16 +20,12 @@ namespace ZalveTo.Recruitment.Core
                 { "applicationTypeId", applicationTypeId.ToString() }
             };
 
-            var resp = await GetAsync<TermsAndConditions>("/terms/" + memberType.ToString(), parameters);
-
-            return resp;
+            return await GetAsync<TermsAndConditions>("/terms/" + memberType.ToString(), parameters);
         }
 
         public async Task<IRestResponse<TermsAndConditions>> GetAchTermsAsync()
         {
-            var resp = await GetAsync<TermsAndConditions>("/terms/4");
-
-            return resp;
+            return await GetAsync<TermsAndConditions>("/terms/4");
         }
 
         public async Task<Tuple<TermsAndConditions, string>> GetFinancingTermsAsync(Application application)

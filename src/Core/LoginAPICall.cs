@@ -45,10 +45,8 @@ namespace ZalveTo.Recruitment.Core
             try
             {
                 var tokenClient = new TokenClient(Consts.AuthorizationApiBaseAddress, Consts.AuthorizationApiClientId, Consts.AuthorizationApiClientSecret);
-                var response = await tokenClient.
+                return await tokenClient.
                     RequestResourceOwnerPasswordAsync(username, password, Consts.AuthorizationApiScope);
-               
-                return response;
             }
             catch (Exception ex)
             {

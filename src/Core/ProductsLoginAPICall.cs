@@ -19,9 +19,7 @@ namespace ZalveTo.Recruitment.Core
                 userNumber
             };
 
-            var resp = await PostAsync<Output>("Login", input);
-
-            return resp;
+            return await PostAsync<Output>("Login", input);
         }
 
         protected override string GetMockResponse(string api, object input = null)

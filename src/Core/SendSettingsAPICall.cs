@@ -32,9 +32,7 @@ namespace ZalveTo.Recruitment.Core
 
         private async Task<Rest.IRestResponse> Execute(AppSetting setting, HttpMethod method)
         {
-            var resp = await PostAsync("/AppSettings/", setting, method);
-
-            return resp;
+            return await PostAsync("/AppSettings/", setting, method);
         }
 
     }

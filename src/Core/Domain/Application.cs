@@ -33,8 +33,7 @@ namespace ZalveTo.Recruitment.Core.Domain
         {
             get
             {
-                int idToReturn = MembershipType == MembershipType.Premium ? 4 : (MembershipType == MembershipType.None) ? 0 : (MembershipType == MembershipType.Standard) ? 2 : 0;
-                return idToReturn;
+                return MembershipType == MembershipType.Premium ? 4 : (MembershipType == MembershipType.None) ? 0 : (MembershipType == MembershipType.Standard) ? 2 : 0;
             }
         }
         public PaymentMode PaymentMode { get; set; }
@@ -129,7 +128,7 @@ namespace ZalveTo.Recruitment.Core.Domain
         }
         public object GetApplicationData(bool includePaymentsInfo)
         {
-            var result = new Obj
+            return new Obj
             {
                 ["person"] = new Obj
                 {
@@ -258,7 +257,6 @@ namespace ZalveTo.Recruitment.Core.Domain
                 ["caricoApplication"] = GetCaricoFinancingData()
 
             };
-            return result;
         }
 
         private object GetCaricoFinancingData()
