@@ -83,14 +83,14 @@ namespace ZalveTo.Recruitment.Core.Services
 
             Task menuTask = menuService.LoadMenuTree();
             Task<Quote> quoteTask = quoteService.LoadTodaysQuote();
-            Task<List<ContactStatus>> contactStatuses = contactStatusService.GetContactStatuses();
+            Task<List<ContactStatus>> contactStatusesTask = contactStatusService.GetContactStatuses();
             Task loadSiteConfigsTask = GlobalService.LoadSiteConfigs();
-            Task loadRegularExpressions = GlobalService.LoadRegularExpressions();
+            Task loadRegularExpressionsTask = GlobalService.LoadRegularExpressions();
             Task statesTask = GlobalService.LoadStatesAsync();
             Task<TermsAndConditions> termsTask = termsService.GetAchTermsAndConditionsAsync();
 
             
-            await Task.WhenAll(new Task[] { menuTask, quoteTask, loadSiteConfigsTask, loadRegularExpressions, statesTask, contactStatuses, termsTask  });
+            await Task.WhenAll(new Task[] { menuTask, quoteTask, loadSiteConfigsTask, loadRegularExpressionsTask, statesTask, contactStatusesTask, termsTask  });
 
             ContactStatuses = contactStatusService.ContactStatuses;
             AchTermsAndConditions = termsService.AchTermsAndConditions;
