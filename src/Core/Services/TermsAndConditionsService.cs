@@ -33,7 +33,7 @@ namespace ZalveTo.Recruitment.Core.Services
         }
         public async Task<TermsAndConditions> GetAchTermsAndConditionsAsync()
         {
-            TermsAndConditions _termsResult = null;
+            TermsAndConditions termsResult = null;
             try
             {
                 if (AchTermsAndConditions == null)
@@ -44,30 +44,30 @@ namespace ZalveTo.Recruitment.Core.Services
                     if (response != null)
                     {
                         AchTermsAndConditions = response.Content;
-                        _termsResult = AchTermsAndConditions;
+                        termsResult = AchTermsAndConditions;
                     }
 
                 }
                 else
                 {
-                    _termsResult = AchTermsAndConditions;
+                    termsResult = AchTermsAndConditions;
                 }
             }
             catch (Exception e) when (!(e is UnauthorizedAccessException)) { Logger.Error(e, "GetTermsAndConditions", null); }
-            return _termsResult;
+            return termsResult;
         }
 
         public async Task<TermsAndConditions> GetFinancingTermsAndConditions(Application application)
         {
             var apiCall = new GetTermsAndConditionsAPICall();
-            var _termsResult = await apiCall.GetFinancingTermsAsync(application);
+            var termsResult = await apiCall.GetFinancingTermsAsync(application);
 
-            if (_termsResult != null)
+            if (termsResult != null)
             {
-                if (string.IsNullOrEmpty(_termsResult.Item2))
-                    return _termsResult.Item1;
+                if (string.IsNullOrEmpty(termsResult.Item2))
+                    return termsResult.Item1;
                 else
-                    throw new ServiceCallException(_termsResult.Item2);
+                    throw new ServiceCallException(termsResult.Item2);
             }
             return null;
         }
