@@ -23,7 +23,7 @@ namespace ZalveTo.Recruitment.Core
             {
                 if (tokenResponse.Json != null)
                 {
-                    loginResponse.Error = tokenResponse.Json.GetValue("error_description").ToString().ToString();
+                    loginResponse.Error = tokenResponse.Json.GetValue("error_description").ToString();
                 }
                 else
                 {
@@ -44,11 +44,9 @@ namespace ZalveTo.Recruitment.Core
         {
             try
             {
-                var httpClient = new TokenClient(Consts.AuthorizationApiBaseAddress, Consts.AuthorizationApiClientId, Consts.AuthorizationApiClientSecret);
-                var response = await httpClient.
+                var tokenClient = new TokenClient(Consts.AuthorizationApiBaseAddress, Consts.AuthorizationApiClientId, Consts.AuthorizationApiClientSecret);
+                return await tokenClient.
                     RequestResourceOwnerPasswordAsync(username, password, Consts.AuthorizationApiScope);
-               
-                return response;
             }
             catch (Exception ex)
             {
