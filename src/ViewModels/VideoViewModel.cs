@@ -124,7 +124,7 @@ namespace ZalveTo.Recruitment.ViewModels
             {
                 ExceptionsManager.Manage(this, ex);
             }
-            Dialogs.Toast(new ToastConfig(msg).SetDuration(TimeSpan.FromSeconds(3)));
+            Dialogs.Toast(new ToastConfig(msg).SetDuration(TimeSpan.FromSeconds(DefaultToastDuration)));
 
         }
 

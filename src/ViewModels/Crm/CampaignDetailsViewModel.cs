@@ -330,14 +330,14 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 }
                 else
                 {
-                    Dialogs.Toast(new ToastConfig("Cannot delete this campaign.").SetDuration(TimeSpan.FromSeconds(3)));
+                    Dialogs.Toast(new ToastConfig("Cannot delete this campaign.").SetDuration(TimeSpan.FromSeconds(DefaultToastDuration)));
                 }
             }
             catch (Exception ex)
             {
                 IsBusy = false;
                 ExceptionsManager.Manage(this, ex);
-                Dialogs.Toast(new ToastConfig("Cannot delete this campaign.").SetDuration(TimeSpan.FromSeconds(3)));
+                Dialogs.Toast(new ToastConfig("Cannot delete this campaign.").SetDuration(TimeSpan.FromSeconds(DefaultToastDuration)));
             }
         }
 

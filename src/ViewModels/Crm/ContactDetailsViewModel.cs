@@ -326,7 +326,7 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
         private void ShowDialog(String message)
         {
             ToastConfig config = new ToastConfig(message)
-                .SetDuration(TimeSpan.FromSeconds(3));
+                .SetDuration(TimeSpan.FromSeconds(DefaultToastDuration));
             Dialogs.Toast(config);
         }
         

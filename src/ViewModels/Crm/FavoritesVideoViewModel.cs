@@ -127,7 +127,7 @@ public class FavoritesVideoViewModel : BaseViewModel
                     NavigateBack();
                 else
                     Dialogs.Toast(new Acr.UserDialogs.ToastConfig("Cannot save campaign favorites.")
-                    .SetDuration(TimeSpan.FromSeconds(3)));
+                    .SetDuration(TimeSpan.FromSeconds(DefaultToastDuration)));
             }
             catch (Exception e)
             {
