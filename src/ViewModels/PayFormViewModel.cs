@@ -361,7 +361,7 @@ namespace ZalveTo.Recruitment.ViewModels
             {
                 return;
             }
-            var s = ACHRoutingNumber.Value.ToString();
+            var s = ACHRoutingNumber.Value;
             if (s.Length > 9)
             {
                 ACHRoutingNumber.Value = s.Substring(0, 9);

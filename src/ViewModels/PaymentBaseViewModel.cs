@@ -439,7 +439,7 @@ namespace ZalveTo.Recruitment.ViewModels
             if (ACHRoutingNumber.Value == null)
                 return;
 
-            var value = ACHRoutingNumber.Value.ToString();
+            var value = ACHRoutingNumber.Value;
 
             if (value.Length > 9)
             {

@@ -33,7 +33,7 @@ namespace ZalveTo.Recruitment.ViewModels
             if (parent is Product)
             {
                 var args = new Dictionary<string, object>();
-                args["Product"] = parent as Product;
+                args["Product"] = parent;
                 NavigateTo<ProductDetailViewModel>(args);
                 return new List<ProductCategory>();
             }

@@ -172,7 +172,7 @@ public class EditContactViewModel : BaseViewModel
                 {
                     if (string.IsNullOrEmpty(Company.Value))
                         return null;
-                    var l = Company.Value.ToString().Length;
+                    var l = Company.Value.Length;
                     if (l > 50)
                         return new FieldErrorResult("Company", "is too large");
                     if (l < 3)
