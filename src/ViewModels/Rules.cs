@@ -24,8 +24,8 @@ namespace ZalveTo.Recruitment.ViewModels
 
         public Rules IsEmail()
         {
-            var required = new IsEmailRule();
-            _rules.Add(required);
+            var isEmail = new IsEmailRule();
+            _rules.Add(isEmail);
             return this;
         }
         public Rules MaxCharacters(int maxCharacters)
@@ -43,8 +43,8 @@ namespace ZalveTo.Recruitment.ViewModels
 
         public Rules Custom(ValidationDelegate validation)
         {
-            var regexRule = new CustomRule(validation);
-            _rules.Add(regexRule);
+            var customRule = new CustomRule(validation);
+            _rules.Add(customRule);
             return this;
         }
 
