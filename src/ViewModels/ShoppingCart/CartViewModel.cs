@@ -15,7 +15,7 @@ namespace ZalveTo.Recruitment.ViewModels.ShoppingCart
 
         decimal _subtotal;
         decimal _ppv;
-        double _shippingInfo;
+        double _shippingAndTax;
         bool _cartIsEmpty;
         ObservableCollection<CartItem> _cartItems;
 
@@ -49,8 +49,8 @@ namespace ZalveTo.Recruitment.ViewModels.ShoppingCart
 
         public double ShippingAndTax
         {
-            get { return _shippingInfo; }
-            set { SetProperty(ref _shippingInfo, value); }
+            get { return _shippingAndTax; }
+            set { SetProperty(ref _shippingAndTax, value); }
         }
 
         public bool CartIsEmpty
