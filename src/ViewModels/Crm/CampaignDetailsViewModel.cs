@@ -168,16 +168,16 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
             }
         }
 
-        Command _helpMessage;
+        Command _helpCommand;
         public System.Windows.Input.ICommand HelpCommand
         {
             get
             {
-                if (_helpMessage == null)
+                if (_helpCommand == null)
                 {
-                    _helpMessage = new Command(() => { HelpMessage(); });
+                    _helpCommand = new Command(() => { HelpMessage(); });
                 }
-                return _helpMessage;
+                return _helpCommand;
             }
         }
 
@@ -351,8 +351,8 @@ namespace ZalveTo.Recruitment.ViewModels.Crm
                 int sortOrder = 1;
                 foreach (var video in Videos)
                 {
-                    var existingCampaignSong = this.Campaign.CampaignVideos.FirstOrDefault(a => a.VideoId == video.VideoId);
-                    existingCampaignSong.SortOrder = sortOrder;
+                    var existingCampaignVideo = this.Campaign.CampaignVideos.FirstOrDefault(a => a.VideoId == video.VideoId);
+                    existingCampaignVideo.SortOrder = sortOrder;
                     sortOrder += 1;
                 }
 
