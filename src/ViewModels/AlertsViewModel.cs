@@ -96,14 +96,14 @@ namespace ZalveTo.Recruitment.ViewModels
 
                 IsBusy = false;
 
-                Contact beginnerContact = contacts.Find(p => p.ContactId == alert.ContactId);
+                Contact alertContact = contacts.Find(p => p.ContactId == alert.ContactId);
                 Campaign campaign = campaigns.Find(p => p.CampaignId == alert.CampaignId);
 
                 NavigateTo<CampaignDetailsViewModel>(new Dictionary<string, object>
                 {
                     { "Campaign", campaign },
                     { "ContactType", alert.ContactType },
-                    { "Contact", beginnerContact },
+                    { "Contact", alertContact },
                 });
             }
 			catch (System.Exception ex)
