@@ -172,10 +172,10 @@ public class EditContactViewModel : BaseViewModel
                 {
                     if (string.IsNullOrEmpty(Company.Value))
                         return null;
-                    var l = Company.Value.Length;
-                    if (l > 50)
+                    var length = Company.Value.Length;
+                    if (length > 50)
                         return new FieldErrorResult("Company", "is too large");
-                    if (l < 3)
+                    if (length < 3)
                         return new FieldErrorResult("Company", "is too short");
                     return null;
                 })
@@ -287,16 +287,16 @@ public class EditContactViewModel : BaseViewModel
             try
             {
                 IsBusy = true;
-                Tuple<Contact, string> r = _isNew ? await _contactService.AddContact(contact) : await _contactService.SaveContact(contact);
-                if(r.Item1 != null)
+                Tuple<Contact, string> response = _isNew ? await _contactService.AddContact(contact) : await _contactService.SaveContact(contact);
+                if(response.Item1 != null)
                 {
-                    var c = r.Item1;
-                    c.State = VMUtils.GetStateId(State.Value);
-                    GoToContactDetailsPage(c, ContactType);
+                    var savedContact = response.Item1;
+                    savedContact.State = VMUtils.GetStateId(State.Value);
+                    GoToContactDetailsPage(savedContact, ContactType);
                 }
                 else
                     Dialogs.Toast(new Acr.UserDialogs.ToastConfig(
-                        string.Format("Cannot add this contact: {0}", r.Item2))
+                        string.Format("Cannot add this contact: {0}", response.Item2))
                         .SetDuration(TimeSpan.FromSeconds(6)));
                 IsBusy = false;
             }

@@ -59,11 +59,11 @@ public class NewImdContactViewModel : BaseViewModel
             try
             {
                 IsBusy = true;
-                Tuple<Contact, string> r = await _contactService.ImdLookup(ImdNumber);
-                if(r.Item1 != null)
-                    GoToContactDetailsPage(r.Item1, ContactType);
+                Tuple<Contact, string> lookup = await _contactService.ImdLookup(ImdNumber);
+                if(lookup.Item1 != null)
+                    GoToContactDetailsPage(lookup.Item1, ContactType);
                 else
-                    Dialogs.Alert(string.Format("{0}", r.Item2));
+                    Dialogs.Alert(string.Format("{0}", lookup.Item2));
                 IsBusy = false;
             }
             catch (Exception e)
