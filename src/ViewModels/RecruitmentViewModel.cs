@@ -68,16 +68,16 @@ namespace ZalveTo.Recruitment.ViewModels
             NavigateTo<RecruitmentViewModel>(args);
         }
 
-        private void GoToVideoPage(MenuElement rootItem)
+        private void GoToVideoPage(MenuElement menuItem)
         {
             Title = string.Empty;
 
             var item = new VideoElement
             {
-                BaseUrl = rootItem.MenuUrl,
-                VideoUrl = rootItem.VideoUrl,
-                VideoThumbNail = rootItem.MenuThumbNail,
-                VideoTitle = rootItem.MenuItem
+                BaseUrl = menuItem.MenuUrl,
+                VideoUrl = menuItem.VideoUrl,
+                VideoThumbNail = menuItem.MenuThumbNail,
+                VideoTitle = menuItem.MenuItem
             };
 
             var args = new Dictionary<string, object>();
