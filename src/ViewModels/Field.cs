@@ -111,8 +111,8 @@ namespace ZalveTo.Recruitment.ViewModels
 
         public virtual bool IsValid()
         {
-            var valid = Validate();
-            if(valid==null|| valid is SuccessResult){
+            var result = Validate();
+            if(result==null|| result is SuccessResult){
                 return true;
             }
             return false;
