@@ -193,7 +193,6 @@ namespace ZalveTo.Recruitment.ViewModels
 
         async Task<List<AppSetting>> GetSettings()
         {
-            var settings = new List<AppSetting>();
             try
             {
                 IsBusy = true;

@@ -77,8 +77,7 @@ namespace ZalveTo.Recruitment.ViewModels.Application
 
             if (imdPurchased)
             {
-                var item = GetImdPaymentItem();
-                purchases.Add(item);
+                purchases.Add(GetImdPaymentItem());
             }
 
             PaymentItems = purchases;
