@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using FFImageLoading.Forms;
 using ZalveTo.Recruitment.Core;
 using ZalveTo.Recruitment.Core.Services;
+using ZalveTo.Recruitment.Forms;
 
 namespace ZalveTo.Recruitment.ViewModels.Application
 {
@@ -33,7 +34,7 @@ namespace ZalveTo.Recruitment.ViewModels.Application
 
         public override bool ValidateAndShowErrors()
         {
-            if (_useSamePayment == 0)
+            if (_useSamePayment == (int)UseSamePaymentState.Same)
             {
                 return true;
             }
@@ -42,7 +43,7 @@ namespace ZalveTo.Recruitment.ViewModels.Application
         }
         public override void Save()
         {
-            if (_useSamePayment == 1)
+            if (_useSamePayment == (int)UseSamePaymentState.Different)
             {
                 var paymentMethod = new PaymentMethod();
 
